@@ -21,7 +21,7 @@ namespace PelvoRix
     /// <summary>
     /// The values are fixed by the COM interface, so none may be renumbered.
     /// </summary>
-    public enum __MIDL___MIDL_itf_HDX4MediaConverter_0002_0161_0002 : int
+    public enum EBEProcessingFilterType : int
     {
         /// <summary>
         /// -1 means no filter and lies below every range.
@@ -39,6 +39,11 @@ namespace PelvoRix
         EEBPFT_VIDEO_ROTATE = EEBPFT_VIDEO_BEGIN + 3,
         EEBPFT_VIDEO_3D = EEBPFT_VIDEO_BEGIN + 4,
         EEBPFT_SUBPICTURE_BEGIN = 2000,
-        EEBPFT_OTHER_BEGIN = 3000
+        EEBPFT_OTHER_BEGIN = 3000,
+        BE_PROCESSING_FILTER_TYPE_UNDEFINED = EEBPFT_NONE,
+        BE_PF_TYPE_VIDEO_ENHANCEMENT_FILTER = EEBPFT_VIDEO_ENHANCER,
+        BE_PF_TYPE_ROTATION_FILTER = EEBPFT_VIDEO_ROTATE,
+        ePFT_VideoEnhancer = EEBPFT_VIDEO_ENHANCER,
+        ePFT_VideoRotator = EEBPFT_VIDEO_ROTATE
     }
 }

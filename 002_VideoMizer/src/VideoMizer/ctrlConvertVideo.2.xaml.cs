@@ -9,7 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Xml;
-using VideoMizer.VideoFileListData;
+using VideoFileListData;
 
 namespace VideoMizer
 {
@@ -760,7 +760,7 @@ namespace VideoMizer
             {
                 // The compare toggle belongs only to the single view, so it is not restored in
                 // dual view.
-                if (eViewType == ViewType.Single)
+                if (eViewType == ViewType.CompareView)
                 {
                     btnToggleCompare.Visibility = Visibility.Visible;
                 }
@@ -922,7 +922,7 @@ namespace VideoMizer
 
         public void btnViewCompare_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            eViewType = ViewType.Single;
+            eViewType = ViewType.CompareView;
 
             ctrlPreviewPlayer.ResizePlayerWindow();
             ctrlOriginalPlayer.ResizePlayerWindow();
@@ -969,7 +969,7 @@ namespace VideoMizer
 
         public void btnViewDual_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            eViewType = ViewType.Dual;
+            eViewType = ViewType.DualView;
 
             ctrlPreviewPlayer.ResizePlayerWindow();
             ctrlOriginalPlayer.ResizePlayerWindow();
@@ -1025,7 +1025,7 @@ namespace VideoMizer
         /// </summary>
         public void btnEditRotateLeft_Click(object sender, RoutedEventArgs e)
         {
-            if (eSourceType == ToolType.VideoFile)
+            if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
 
                 if (listViewVideoFiles.Items.Count <= 0)
@@ -1129,7 +1129,7 @@ namespace VideoMizer
         /// </summary>
         public void btnEditRotateRight_Click(object sender, RoutedEventArgs e)
         {
-            if (eSourceType == ToolType.VideoFile)
+            if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
 
                 if (listViewVideoFiles.Items.Count <= 0)
@@ -1272,7 +1272,7 @@ namespace VideoMizer
             if (bSelectionSingleChanged)
                 return;
 
-            if (eSourceType == ToolType.VideoFile)
+            if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 ObservableCollection<VideoFileListItem> list = (ObservableCollection<VideoFileListItem>)listViewVideoFiles.ItemsSource;
 

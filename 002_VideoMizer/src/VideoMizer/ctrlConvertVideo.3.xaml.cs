@@ -19,7 +19,7 @@ namespace VideoMizer {
     /// <summary>
     /// ctrlConvertVideo
     /// </summary>
-    public partial class ctrlConvertVideo : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
+    public partial class ctrlConvertVideo : System.Windows.Controls.UserControl {
 
         private void checkEnhanceSingle_Checked(object sender, System.Windows.RoutedEventArgs e) {
             this.stackEnhanceSingle.Visibility = Visibility.Visible;
@@ -449,13 +449,13 @@ namespace VideoMizer {
                 else {
                     this.bFILESelectionChanged = false;
                 }
-                if ((oldPreviewPlayState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAYING)) {
+                if ((oldPreviewPlayState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAY)) {
                     this.ctrlPreviewPlayer.btnPlayerPlay_Click(null, null);
                 }
                 // In single-view mode only the preview pane is resumed, even if the original was
                 // playing.
                 if (((this.mainWindow.g_bUseSingleViewOnly == false) 
-                            && (oldOriginalPlayState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAYING))) {
+                            && (oldOriginalPlayState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAY))) {
                     this.ctrlOriginalPlayer.btnPlayerPlay_Click(null, null);
                 }
                 return;
@@ -508,11 +508,11 @@ namespace VideoMizer {
             else {
                 this.bDVDSelectionChanged = false;
             }
-            if ((oldPreviewPlayState2 == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAYING)) {
+            if ((oldPreviewPlayState2 == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAY)) {
                 this.ctrlPreviewPlayer.btnPlayerPlay_Click(null, null);
             }
             if (((this.mainWindow.g_bUseSingleViewOnly == false) 
-                        && (oldOriginalPlayState2 == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAYING))) {
+                        && (oldOriginalPlayState2 == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAY))) {
                 this.ctrlOriginalPlayer.btnPlayerPlay_Click(null, null);
             }
         }
@@ -530,7 +530,7 @@ namespace VideoMizer {
                         && (this.borderComparePreview.Visibility == Visibility.Visible))) {
                 this.ctrlPreviewPlayer.SetCurrentPosistion(lastOriginalPosistion);
                 this.ctrlOriginalPlayer.btnPlayerPause_Click(null, null);
-                if ((oldOriginalPlayState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAYING)) {
+                if ((oldOriginalPlayState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAY)) {
                     this.ctrlPreviewPlayer.btnPlayerPlay_Click(null, null);
                 }
                 this.ctrlOriginalPlayer.PlayerMute(1);
@@ -548,7 +548,7 @@ namespace VideoMizer {
                         && (this.borderCompareOriginal.Visibility == Visibility.Visible))) {
                 this.ctrlOriginalPlayer.SetCurrentPosistion(lastPreviewPosistion);
                 this.ctrlPreviewPlayer.btnPlayerPause_Click(null, null);
-                if ((oldPreviewPlayState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAYING)) {
+                if ((oldPreviewPlayState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAY)) {
                     this.ctrlOriginalPlayer.btnPlayerPlay_Click(null, null);
                 }
                 this.ctrlOriginalPlayer.PlayerMute(0);

@@ -167,7 +167,7 @@ namespace VideoMizer
         private DateTime dtConStopTime;
         public bool bPositionChanged = false;
         private string sThumbPath = null;
-        private eSOURCE_TYPE eSourceType = eSOURCE_TYPE.SOURCE_FENCTIONAL_VIDEOFILE;
+        private eSOURCE_TYPE eSourceType = eSOURCE_TYPE.SOURCE_TYPE_FILE;
         private bool bDVDSelectionChanged = false;
         private bool bSelectionSingleChanged = false;
 
@@ -618,13 +618,6 @@ namespace VideoMizer
         private string sConvertAngle      = "";
         private string sConvertCut        = "";
         private bool bListKeyDown         = false;
-
-        private enum eSOURCE_TYPE
-        {
-             SOURCE_FENCTIONAL_VIDEOFILE = 0
-            , SOURCE_FENCTIONAL_FOLDER
-            , SOURCE_FENCTIONAL_DVD
-        };
 
         private bool     bFILESelectionChanged = false;
         private bool     bDeleteEntries = false;

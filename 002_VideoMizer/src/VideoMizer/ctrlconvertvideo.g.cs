@@ -6,7 +6,7 @@ namespace VideoMizer {
     /// <summary>
     /// ctrlConvertVideo
     /// </summary>
-    public partial class ctrlConvertVideo : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
+    public partial class ctrlConvertVideo : System.Windows.Controls.UserControl {
 
         private void ConvertDVDList() {
             System.Collections.ObjectModel.ObservableCollection<VideoDVDListData.VideoDVDListItem> dvdItems = listViewVideoDVD.ItemsSource as System.Collections.ObjectModel.ObservableCollection<VideoDVDListData.VideoDVDListItem>;
@@ -270,7 +270,7 @@ namespace VideoMizer {
         public void OnConvertStop() {
             progConvertCurrent.Value = 0d;
             if (!bConvertCanceled) {
-                if (mainWindow.ucSettings.checkBoxKeepDate.IsChecked == true && eSourceType == ctrlConvertVideo.eSOURCE_TYPE.FILE) {
+                if (mainWindow.ucSettings.checkBoxKeepDate.IsChecked == true && eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE) {
                     try {
                         System.IO.FileInfo outputInfo = new System.IO.FileInfo(sCurConvertPath);
                         VideoFileListData.VideoFileListItem fileItem = (listViewVideoFiles.ItemsSource as System.Collections.ObjectModel.ObservableCollection<VideoFileListData.VideoFileListItem>)[iCurConvertIndex];
@@ -282,7 +282,7 @@ namespace VideoMizer {
                 }
             }
             iCurConvertIndex++;
-            if (eSourceType == ctrlConvertVideo.eSOURCE_TYPE.FILE) {
+            if (eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE) {
                 ConvertFileList();
                 return;
             }
@@ -352,29 +352,6 @@ namespace VideoMizer {
                 txtTabOutput.Text = optimizeNode.Value + " - " + (string)((System.Windows.Controls.ComboBoxItem)comboType.Items[comboType.SelectedIndex]).Content;
             } catch {
             }
-        }
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/VideoMizer;component/ctrlconvertvideo.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\..\ctrlConvertVideo.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
         }
     }
 }
