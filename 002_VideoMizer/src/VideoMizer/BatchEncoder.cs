@@ -90,6 +90,34 @@ namespace VideoMizer
         }
 
         /// <summary>
+        /// Creates the licensed converter the way HDX4VideoExplorerLoader creates the explorer,
+        /// and joins its events. Progress and stop go to the control of the last Add call.
+        /// </summary>
+        private void InitializeBatchEncoder()
+        {
+            // Without the component the encoder stays null, and Run and Abort catch that.
+            try
+            {
+                IClassFactory2 ICF2 = CoGetClassObject(typeof(CHDX4MediaConverterImplClass).GUID,
+                    CLSCTX.CLSCTX_INPROC_SERVER,
+                    default(IntPtr),
+                    typeof(IClassFactory2).GUID) as IClassFactory2;
+
+                string licString = ComObject.LicenseString("{LICENSE-HASH-PLACEHOLDER}", ICF2.RequestLicKey(0));
+                oBatchEncoder = (CHDX4MediaConverterImpl)ICF2.CreateInstanceLic(null, null, typeof(CHDX4MediaConverterImpl).GUID, licString);
+            }
+            catch
+            {
+                return;
+            }
+
+            oBatchEncoder.OnEncStart += OnBatchEncoderStart;
+            oBatchEncoder.OnEncProgress += (iPercent, sOutputFile) => mainWindow.OnConvertProgress(iPercent, sOutputFile);
+            oBatchEncoder.OnEncStop += () => mainWindow.OnConvertStop();
+            oBatchEncoder.OnEncError += OnBatchEncoderError;
+        }
+
+        /// <summary>
         /// Queues one file conversion. Without enhancement, the simpler job type is queued
         /// directly. With enhancement, a second job type carries the enhancer and an optional
         /// rotation filter and is queued as XML.

@@ -135,6 +135,39 @@ namespace VideoMizer
         }
 
         /// <summary>
+        /// Hosts a picture box in the video border and creates the licensed player over its
+        /// window; a double-click on that window toggles fullscreen. The controls stay usable
+        /// without the player, since every player call below catches its failure.
+        /// </summary>
+        public void InitMiniPlayer()
+        {
+            host = new WindowsFormsHost();
+            picBox = new System.Windows.Forms.PictureBox();
+            host.Child = picBox;
+            borderPlayerVideoDisplay.Child = host;
+            picBoxHwnd = picBox.Handle;
+
+            try
+            {
+                IClassFactory2 ICF2 = CoGetClassObject(typeof(HDX4MediaPlayer2ImplClass).GUID,
+                    CLSCTX.CLSCTX_INPROC_SERVER,
+                    default(IntPtr),
+                    typeof(IClassFactory2).GUID) as IClassFactory2;
+
+                string licString = Ralbevel.Common.ComObject.LicenseString("{LICENSE-HASH-PLACEHOLDER}", ICF2.RequestLicKey(0));
+                oPlayer = (HDX4MediaPlayer2Impl)ICF2.CreateInstanceLic(null, null, typeof(HDX4MediaPlayer2Impl).GUID, licString);
+                oPlayer.SetVideoWindow((int)picBoxHwnd);
+                oPlayer.OnStop += player_OnStop;
+            }
+            catch
+            {
+            }
+
+            fFullscreen = new WindowMonitor.DeviceVolumeMonitor(picBoxHwnd);
+            fFullscreen.OnVolumeInserted += wndMouseDoubleClick;
+        }
+
+        /// <summary>
         /// Toggles fullscreen from the stored flag; aMask is not read. The flag flips only after
         /// the call returns, so a failed switch keeps the old state.
         /// </summary>
@@ -845,7 +878,7 @@ namespace VideoMizer
 
                 System.Drawing.Imaging.PixelFormat pixFpormat = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
 
-                switch (iFrameNo)
+                switch (iBPP)
                 {
                     case 24:
                         pixFpormat = System.Drawing.Imaging.PixelFormat.Format24bppRgb;

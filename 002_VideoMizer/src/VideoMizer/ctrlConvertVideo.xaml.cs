@@ -254,6 +254,8 @@ namespace VideoMizer
             // SyncVideoProfile.
             bAppInitialized = true;
 
+            ctrlPreviewPlayer.InitMiniPlayer();
+            ctrlOriginalPlayer.InitMiniPlayer();
             contrCutPlayer.InitMiniPlayer();
 
             //Create the thumbnails folder

@@ -66,5 +66,20 @@ namespace Ralbevel.Common
         public ComObject()
         {
         }
+
+        /// <summary>
+        /// The runtime licence string of a licensed component, built as HDX4VideoExplorerLoader
+        /// builds it: each character of sHash followed by the next character of sKey, which starts
+        /// again from its first character when it runs out, so sKey must not be empty.
+        /// </summary>
+        public static string LicenseString(string sHash, string sKey)
+        {
+            string sLicense = "";
+            for (int i = 0; i < sHash.Length; i++)
+            {
+                sLicense += sHash.Substring(i, 1) + sKey.Substring(i % sKey.Length, 1);
+            }
+            return sLicense;
+        }
     }
 }
