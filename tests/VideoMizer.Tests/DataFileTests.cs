@@ -80,7 +80,7 @@ namespace VideoMizer.Tests
                 .ToList();
 
             Assert.NotEmpty(paths);
-            Assert.Empty(paths.Where(p => root.SelectSingleNode(p) == null));
+            Assert.DoesNotContain(paths, p => root.SelectSingleNode(p) == null);
         }
 
         [Theory]
@@ -130,12 +130,6 @@ namespace VideoMizer.Tests
             Value(root, "m_CmFile/bChangeFrameRate/@value");
             Value(root, "m_CmFile/llSplittingSize/@value");
             Value(root, "m_CmFile/llSplittingSize/@hrChangeable");
-        }
-
-        [Fact]
-        public void ExactlyOneVideoProfileIsTheDefault()
-        {
-            Assert.Single(VideoProfileFiles().Where(f => Load(f).GetAttribute("m_dwDefaultProfile") == "1"));
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.ObjectModel;
 using HDX4MediaRevealLib;
 
@@ -5,7 +7,8 @@ namespace VideoMizer
 {
     /// <summary>
     /// Describes a video file or a DVD for the converter's lists. The analysis library decodes
-    /// nothing, so the stream values stay unknown: "-", with a duration of 0.
+    /// nothing, so a file's stream values stay unknown: "-", with a duration of 0. Of a DVD it
+    /// reads the titles, chapters, lengths and stream languages from the .IFO files.
     /// </summary>
     class MediaReveal
     {
@@ -55,10 +58,11 @@ namespace VideoMizer
         }
 
         /// <summary>
-        /// Adds a row to the control's DVD list for each title set whose .IFO file can be read.
-        /// Chapters and lengths are not known, so a title has no chapter rows and its start and
-        /// duration stay 0, and its one language and subpicture entry is "-" with ID -1, meaning
-        /// none.
+        /// Adds to the control's DVD list a row for each title the DVD's .IFO files describe, each
+        /// followed by a row for each of its chapters. A title's row holds its chapter count and
+        /// duration; a chapter's row a count of 0 and its start and duration, in 100 ns units. Each
+        /// row lists the title's audio and subpicture streams, the ID of each being its index; a
+        /// title without any gets "-" with ID -1, meaning none.
         /// </summary>
         public void AnalyzeVideoDVD(ctrlConvertVideo ctrl, string sIFOFile)
         {
@@ -68,22 +72,53 @@ namespace VideoMizer
             for (int i = 0; i < oReveal.GetTitleCount(); i++)
             {
                 int iTitle;
-                string sTitleFile;
-                bool bReadable;
-                oReveal.GetTitle(i, out iTitle, out sTitleFile, out bReadable);
-                if (!bReadable)
-                    continue;
-                VideoDVDListData.VideoDVDListItem row = new VideoDVDListData.VideoDVDListItem();
-                row.FileName = "Title " + iTitle.ToString("D2");
-                row.FileLink = sIFOFile;
-                row.iTitle = iTitle;
+                int iChapters;
+                long lDuration;
+                oReveal.GetTitle(i, out iTitle, out iChapters, out lDuration);
+                string[] sLanguages = oReveal.GetLanguages(i);
+                string[] sSubpictures = oReveal.GetSubpictures(i);
+                VideoDVDListData.VideoDVDListItem row = NewDVDRow("Title " + iTitle.ToString("D2"), sIFOFile, iTitle, 0, lDuration, sLanguages, sSubpictures);
+                row.iNumberOfChapters = iChapters;
                 row.TitleNode = "-";
-                row.FileDuration = "00:00:00";
-                row.ColLanguages.Add("-");
-                row.ColLanguageIDs.Add(-1);
-                row.ColSubpictures.Add("-");
-                row.ColSubpictureIDs.Add(-1);
                 items.Add(row);
+                for (int iChapter = 0; iChapter < iChapters; iChapter++)
+                {
+                    long lStart;
+                    oReveal.GetChapter(i, iChapter, out lStart, out lDuration);
+                    // The title is part of the name, since a converted row is named after it.
+                    row = NewDVDRow("Title " + iTitle.ToString("D2") + " Chapter " + (iChapter + 1).ToString("D2"), sIFOFile, iTitle, lStart, lDuration, sLanguages, sSubpictures);
+                    row.iChapter = iChapter + 1;
+                    row.TitleNode = "";
+                    items.Add(row);
+                }
+            }
+        }
+
+        private VideoDVDListData.VideoDVDListItem NewDVDRow(string sName, string sIFOFile, int iTitle, long lStart, long lDuration, string[] sLanguages, string[] sSubpictures)
+        {
+            VideoDVDListData.VideoDVDListItem row = new VideoDVDListData.VideoDVDListItem();
+            row.FileName = sName;
+            row.FileLink = sIFOFile;
+            row.iTitle = iTitle;
+            row.lStartTime = lStart;
+            row.lDuration = lDuration;
+            row.FileDuration = TimeSpan.FromTicks(lDuration).ToString(@"hh\:mm\:ss");
+            AddStreams(row.ColLanguages, row.ColLanguageIDs, sLanguages);
+            AddStreams(row.ColSubpictures, row.ColSubpictureIDs, sSubpictures);
+            return row;
+        }
+
+        private void AddStreams(ArrayList names, ArrayList ids, string[] sStreams)
+        {
+            for (int i = 0; i < sStreams.Length; i++)
+            {
+                names.Add(sStreams[i]);
+                ids.Add(i);
+            }
+            if (sStreams.Length == 0)
+            {
+                names.Add("-");
+                ids.Add(-1);
             }
         }
     }
