@@ -203,21 +203,8 @@ namespace PelvoRix
 
         public void GetDescription(out string sName, out string sDescription, out EBEProcessingFilterType eFilterType)
         {
-            switch (m_eFilterType)
-            {
-                case EBEProcessingFilterType.EEBPFT_VIDEO_ENHANCER:
-                    sName = "Video Enhancer";
-                    sDescription = "Enhances the sharpness and, optionally, the colour balance of the picture.";
-                    break;
-                case EBEProcessingFilterType.EEBPFT_VIDEO_ROTATE:
-                    sName = "Video Rotator";
-                    sDescription = "Turns the picture by 90 or 180 degrees.";
-                    break;
-                default:
-                    sName = m_eFilterType.ToString();
-                    sDescription = "";
-                    break;
-            }
+            sName = m_eFilterType.ToString();
+            sDescription = "";
             eFilterType = m_eFilterType;
         }
 
