@@ -14,7 +14,7 @@ namespace VideoMizer.Tests
     /// </summary>
     public class DataFileTests
     {
-        private static readonly string RepoRoot = FindRepoRoot();
+        internal static readonly string RepoRoot = FindRepoRoot();
         private static readonly string DataDir = Path.Combine(RepoRoot, "002_VideoMizer", "src", "VideoMizer");
 
         private static string FindRepoRoot()
@@ -40,12 +40,13 @@ namespace VideoMizer.Tests
         }
 
         // Splits a ';' list the way SyncVideoProfile does; each entry must parse as an integer.
-        private static void AssertIntegerList(string list)
+        private static int AssertIntegerList(string list)
         {
             MatchCollection entries = Regex.Matches(list, @"(\w)([^;]*)");
             Assert.NotEmpty(entries);
             foreach (Match entry in entries)
                 Convert.ToInt32(entry.Value, 10);
+            return entries.Count;
         }
 
         private static IEnumerable<string> VideoProfileFiles()
@@ -118,8 +119,11 @@ namespace VideoMizer.Tests
 
             XmlNode audio = root.SelectSingleNode("m_CmFile/m_CmAudio/vEncoders").FirstChild;
             Assert.IsType<XmlElement>(audio);
-            AssertIntegerList(Value(audio, "vBitrate/@vlValues"));
-            Value(audio, "vBitrate/@lUserChoice");
+            // SyncVideoProfile offers at most three audio bitrates, and SetXMLVideoProfile writes
+            // the index of the one chosen back as lUserChoice.
+            int iBitrates = AssertIntegerList(Value(audio, "vBitrate/@vlValues"));
+            Assert.InRange(iBitrates, 1, 3);
+            Assert.InRange(Convert.ToInt32(Value(audio, "vBitrate/@lUserChoice"), 10), 0, iBitrates - 1);
             AssertIntegerList(Value(audio, "vSampletrate/@vlValues"));
             Value(audio, "vSampletrate/@lUserChoice");
             Value(audio, "eStereoMode/@dwUserChoice");

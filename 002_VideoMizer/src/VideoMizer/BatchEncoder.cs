@@ -118,9 +118,10 @@ namespace VideoMizer
         }
 
         /// <summary>
-        /// Queues one file conversion. Without enhancement, the simpler job type is queued
-        /// directly. With enhancement, a second job type carries the enhancer and an optional
-        /// rotation filter and is queued as XML.
+        /// Queues one file conversion. Without enhancement or rotation, the simpler job type is
+        /// queued directly. Otherwise a second job type carries the enhancer (at strength 0
+        /// without enhancement, as in the preview) and an optional rotation filter and is queued
+        /// as XML.
         /// </summary>
         public void AddVideoFile(ctrlConvertVideo ctrl, bool bOverwrite, string inputfile, string filename, string outputpath,
             string fileextension, string profilestring, double cutstart, double cutstop, bool bEnhance, int iEnhanceLevel, bool bAutoColor, int iAngle)
@@ -154,7 +155,7 @@ namespace VideoMizer
                 dCutStop = cutstop;
             }
 
-            if (!bEnhance)
+            if (!bEnhance && iAngle == 0)
             {
                 CHDX4MediaConverterJobImpl mConvertJob = new CHDX4MediaConverterJobImplClass();
                 mConvertJob.SetProfile(profilestring);
@@ -215,9 +216,9 @@ namespace VideoMizer
                 settings.GetID(out fltType);
 
                 IHDX4MCFVideoEnhancerSettings set = (IHDX4MCFVideoEnhancerSettings)settings;
-                set.SetAutoColorBalance(bAutoColor);
+                set.SetAutoColorBalance(bEnhance && bAutoColor);
                 // A negative level wraps to a large unsigned value through this cast.
-                set.SetEnhancementStrength((uint)iEnhanceLevel);
+                set.SetEnhancementStrength(bEnhance ? (uint)iEnhanceLevel : 0);
 
                 // The enhancer is added before any rotation filter, so it comes first in the
                 // filter list.
@@ -310,7 +311,7 @@ namespace VideoMizer
                 dStop = cutstop;
             }
 
-            if (!bEnhance)
+            if (!bEnhance && iAngle == 0)
             {
                 CHDX4MediaConverterJobImpl mConvertJob = new CHDX4MediaConverterJobImplClass();
                 mConvertJob.SetProfile(profilestring);
@@ -366,8 +367,8 @@ namespace VideoMizer
                 settings.GetID(out fltType);
 
                 IHDX4MCFVideoEnhancerSettings set = (IHDX4MCFVideoEnhancerSettings)settings;
-                set.SetAutoColorBalance(bAutoColor);
-                set.SetEnhancementStrength((uint)iEnhanceLevel);
+                set.SetAutoColorBalance(bEnhance && bAutoColor);
+                set.SetEnhancementStrength(bEnhance ? (uint)iEnhanceLevel : 0);
 
                 prjob.AddFilter(flt);
 

@@ -165,6 +165,7 @@ namespace VideoMizer
 
             fFullscreen = new WindowMonitor.DeviceVolumeMonitor(picBoxHwnd);
             fFullscreen.OnVolumeInserted += wndMouseDoubleClick;
+            RefreshPlayerWindow();
         }
 
         /// <summary>

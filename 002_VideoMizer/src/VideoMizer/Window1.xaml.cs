@@ -46,6 +46,9 @@ namespace VideoMizer {
 			ucConvertVideo.InitControl();
 			// The settings' dual-view handlers reach into the converter, so it starts second.
 			ucSettings.InitControl();
+			if(g_bUseSingleViewOnly) {
+				mainMenu_CompareView_Click(null, null);
+			}
 
 			if(ucSettings.checkBoxStartMaximized.IsChecked == true) {
 				WindowState = WindowState.Maximized;
@@ -161,7 +164,9 @@ namespace VideoMizer {
 			}
 
 			Register_Border.Visibility = Visibility.Collapsed;
-			ucConvertVideo.ShowVideoWindow();
+			if(ucConvertVideo.IsVideoWindowFree()) {
+				ucConvertVideo.ShowVideoWindow();
+			}
 		}
 
 		public void btnBuyNow_Click(object sender, RoutedEventArgs e) {
@@ -283,7 +288,9 @@ namespace VideoMizer {
 		public void btnShowConvertVideo_Click(object sender, RoutedEventArgs e) {
 			ucSettings.Visibility = Visibility.Collapsed;
 			ucConvertVideo.Visibility = Visibility.Visible;
-			ucConvertVideo.ShowVideoWindow();
+			if(ucConvertVideo.IsVideoWindowFree()) {
+				ucConvertVideo.ShowVideoWindow();
+			}
 		}
 
 		#endregion

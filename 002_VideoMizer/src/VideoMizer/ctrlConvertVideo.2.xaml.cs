@@ -802,11 +802,7 @@ namespace VideoMizer
                     clockOut.Begin(this);
                 }
 
-                // The video window comes back only when no register, advanced, cut or convert
-                // panel is showing.
-                if ( ! mainWindow.Register_Border.IsVisible &&
-                    ! gridAdvanced.IsVisible && 
-                    ! gridCut.IsVisible && ! gridConvert.IsVisible )
+                if (IsVideoWindowFree())
                 {
                     ShowVideoWindow();
                 }
@@ -834,7 +830,7 @@ namespace VideoMizer
             }
             else
             {
-                if (checkSubFolder.Visibility != Visibility.Collapsed)
+                if (checkSubFolder.Visibility == Visibility.Collapsed)
                 {
                     checkSubFolder.Visibility = Visibility.Visible;
                 }
@@ -849,7 +845,7 @@ namespace VideoMizer
             }
             else
             {
-                if (btnOpenFolder.Visibility != Visibility.Collapsed)
+                if (btnOpenFolder.Visibility == Visibility.Collapsed)
                 {
                     btnOpenFolder.Visibility = Visibility.Visible;
                 }
@@ -1254,7 +1250,7 @@ namespace VideoMizer
             int index = -1;
             try
             {
-                index = listViewVideoFiles.SelectedIndex;
+                index = SourceListView().SelectedIndex;
             }
             catch
             {
@@ -1264,7 +1260,7 @@ namespace VideoMizer
             if (index < 0)
                 return;
 
-            if (listViewVideoFiles.Items.Count <= 0)
+            if (SourceListView().Items.Count <= 0)
                 return;
 
             // While bSelectionSingleChanged is set, only the panels are hidden and the item's flag

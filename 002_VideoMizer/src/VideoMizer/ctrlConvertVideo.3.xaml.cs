@@ -21,19 +21,26 @@ namespace VideoMizer {
     /// </summary>
     public partial class ctrlConvertVideo : System.Windows.Controls.UserControl {
 
+        /// <summary>
+        /// The list that eSourceType names, whose selected row the per-row handlers change.
+        /// </summary>
+        private ListView SourceListView() {
+            return (this.eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE) ? this.listViewVideoFiles : this.listViewVideoDVD;
+        }
+
         private void checkEnhanceSingle_Checked(object sender, System.Windows.RoutedEventArgs e) {
             this.stackEnhanceSingle.Visibility = Visibility.Visible;
             this.rectHideOptimize.Visibility = Visibility.Visible;
             int index = -1;
             try {
-                index = this.listViewVideoFiles.SelectedIndex;
+                index = this.SourceListView().SelectedIndex;
             } catch {
                 return;
             }
             if ((index < 0)) {
                 return;
             }
-            if ((this.listViewVideoFiles.Items.Count <= 0)) {
+            if ((this.SourceListView().Items.Count <= 0)) {
                 return;
             }
             // While bSelectionSingleChanged is set, this handler leaves the item unchanged. The
@@ -73,14 +80,14 @@ namespace VideoMizer {
             }
             int index = -1;
             try {
-                index = this.listViewVideoFiles.SelectedIndex;
+                index = this.SourceListView().SelectedIndex;
             } catch {
                 return;
             }
             if ((index < 0)) {
                 return;
             }
-            if ((this.listViewVideoFiles.Items.Count <= 0)) {
+            if ((this.SourceListView().Items.Count <= 0)) {
                 return;
             }
             if ((this.eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE)) {
@@ -110,14 +117,14 @@ namespace VideoMizer {
             }
             int index = -1;
             try {
-                index = this.listViewVideoFiles.SelectedIndex;
+                index = this.SourceListView().SelectedIndex;
             } catch {
                 return;
             }
             if ((index < 0)) {
                 return;
             }
-            if ((this.listViewVideoFiles.Items.Count <= 0)) {
+            if ((this.SourceListView().Items.Count <= 0)) {
                 return;
             }
             if ((this.eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE)) {
@@ -137,14 +144,14 @@ namespace VideoMizer {
             }
             int index = -1;
             try {
-                index = this.listViewVideoFiles.SelectedIndex;
+                index = this.SourceListView().SelectedIndex;
             } catch {
                 return;
             }
             if ((index < 0)) {
                 return;
             }
-            if ((this.listViewVideoFiles.Items.Count <= 0)) {
+            if ((this.SourceListView().Items.Count <= 0)) {
                 return;
             }
             if (this.bSelectionSingleChanged) {
@@ -167,14 +174,14 @@ namespace VideoMizer {
             }
             int index = -1;
             try {
-                index = this.listViewVideoFiles.SelectedIndex;
+                index = this.SourceListView().SelectedIndex;
             } catch {
                 return;
             }
             if ((index < 0)) {
                 return;
             }
-            if ((this.listViewVideoFiles.Items.Count <= 0)) {
+            if ((this.SourceListView().Items.Count <= 0)) {
                 return;
             }
             if (this.bSelectionSingleChanged) {
@@ -197,14 +204,14 @@ namespace VideoMizer {
             }
             int index = -1;
             try {
-                index = this.listViewVideoFiles.SelectedIndex;
+                index = this.SourceListView().SelectedIndex;
             } catch {
                 return;
             }
             if ((index < 0)) {
                 return;
             }
-            if ((this.listViewVideoFiles.Items.Count <= 0)) {
+            if ((this.SourceListView().Items.Count <= 0)) {
                 return;
             }
             if (this.bSelectionSingleChanged) {
@@ -227,14 +234,14 @@ namespace VideoMizer {
             }
             int index = -1;
             try {
-                index = this.listViewVideoFiles.SelectedIndex;
+                index = this.SourceListView().SelectedIndex;
             } catch {
                 return;
             }
             if ((index < 0)) {
                 return;
             }
-            if ((this.listViewVideoFiles.Items.Count <= 0)) {
+            if ((this.SourceListView().Items.Count <= 0)) {
                 return;
             }
             if (this.bSelectionSingleChanged) {
@@ -773,7 +780,7 @@ namespace VideoMizer {
             foreach (System.IO.FileInfo foundFile in files) {
                 // FileInfo.Extension keeps its leading dot, for example ".mp4", and the match is a
                 // substring test on the filter string.
-                if (this.stdFileFilter.Contains(foundFile.Extension.ToLower())) {
+                if (foundFile.Extension != "" && this.stdFileFilter.Contains(foundFile.Extension.ToLower())) {
                     VideoFileListData.VideoFileListItem item = this.addVideoFile(foundFile.FullName);
                     if ((item != null)) {
                         (this.listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>).Add(item);

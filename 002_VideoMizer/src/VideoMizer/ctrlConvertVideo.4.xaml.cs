@@ -347,7 +347,6 @@ namespace VideoMizer
             string    sEnding = fileName.Remove (0, fileName.Length - 1);
             if (sEnding != @"\")
                 fileName += @"\";
-            fileName += @"VIDEO_TS\" + "VIDEO_TS" + ".IFO";
             if (fileName.Contains ("VIDEO_TS"))
             {
                 if (fileName.Contains("VIDEO_TS.IFO"))
@@ -754,6 +753,15 @@ namespace VideoMizer
             // Show Video-Windows
             this.ctrlPreviewPlayer.HidePlayerWindow(false);
             this.ctrlOriginalPlayer.HidePlayerWindow(false);
+        }
+
+        /// <summary>
+        /// The video windows may come back only when no register, advanced, cut or convert panel
+        /// is showing, since they would stand over it.
+        /// </summary>
+        public bool IsVideoWindowFree()
+        {
+            return !mainWindow.Register_Border.IsVisible && !gridAdvanced.IsVisible && !gridCut.IsVisible && !gridConvert.IsVisible;
         }
 
         public void mainWindow_LocationChanged(object sender, EventArgs e)

@@ -805,6 +805,10 @@ namespace VideoMizer
             btnPlayerCapture1 = new Button();
             iconPlayerCapture1 = new Image();
             AddIconButton(dockPlayerButton1, btnPlayerCapture1, iconPlayerCapture1, "Capture");
+            // The code has no split view, zoom, step, cut or capture for these to start, so they stay
+            // collapsed like the btnOpenPhoto_Copy buttons.
+            foreach (Button unused in new Button[] { btnViewSplit, btnViewFitSize, btnViewFillSize, btnViewFullSize, btnPlayerCut, btnPlayerBackward, btnPlayerForward, btnPlayerCapture, btnPlayerCut1, btnPlayerBackward1, btnPlayerForward1, btnPlayerCapture1 })
+                unused.Visibility = Visibility.Collapsed;
             txtCutTime = new TextBlock();
             PlaceChild(gridCut, txtCutTime, 1, 0);
             btnSetStart = new Button();
