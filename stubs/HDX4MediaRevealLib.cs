@@ -1,9 +1,12 @@
-// Stand-in for the HDX4 media analysis COM library (HDX4MediaRevealLib), which can't be had here:
-// it decodes nothing, so it reports only what a DVD's navigation tables say. From VIDEO_TS.IFO it
-// reads the titles (TT_SRPT), and from each title's VTS_nn_0.IFO the title's chapters (VTS_PTT_SRPT),
-// the playback times of its PGC and cells (VTS_PGCI) and the languages of the title set's audio and
-// subpicture streams (VTSI_MAT). A title whose .IFO file is missing or too short for these tables
-// is not reported. Copy protection can't be seen without decoding, so it reports none.
+// Stand-in for the HDX4 media analysis COM library (HDX4MediaRevealLib), which can't be had here.
+// A video file it hands on to the NuGet package TagLibSharp, which reads the file's headers and
+// tags: length, picture size, audio rate, sample rate, channels, title, artist, album and comment.
+// TagLibSharp gives no frame rate or video bitrate, so those are reported as 0, unknown. Of a DVD
+// it reports what the navigation tables say: from VIDEO_TS.IFO the titles (TT_SRPT), and from each
+// title's VTS_nn_0.IFO the title's chapters (VTS_PTT_SRPT), the playback times of its PGC and cells
+// (VTS_PGCI) and the picture size and frame rate of the title set's video and the languages of its
+// audio and subpicture streams (VTSI_MAT). A title whose .IFO file is missing or too short for
+// these tables is not reported. Copy protection can't be seen without decoding, so it reports none.
 // Plain managed code, no COM registration.
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +22,13 @@ namespace HDX4MediaRevealLib
         void GetChapter(int iIndex, int iChapter, out long lStart, out long lDuration);
         string[] GetLanguages(int iIndex);
         string[] GetSubpictures(int iIndex);
+        void GetTitleVideo(int iIndex, out int iWidth, out int iHeight, out double dFrameRate);
         bool IsCopyProtected();
+        bool OpenFile(string sFileName);
+        long GetDuration();
+        void GetVideo(out int iWidth, out int iHeight, out double dFrameRate, out int iBitrate);
+        void GetAudio(out int iBitrate, out int iSampleRate, out int iChannels);
+        void GetTags(out string sTitle, out string sArtist, out string sAlbum, out string sComment);
     }
 
     /// <summary>
@@ -34,11 +43,15 @@ namespace HDX4MediaRevealLib
         public long[] lChapterDurations;
         public string[] sLanguages;
         public string[] sSubpictures;
+        public int iWidth;
+        public int iHeight;
+        public double dFrameRate;
     }
 
     public class HDX4MediaRevealClass : IHDX4MediaReveal
     {
         private readonly List<DVDTitle> m_oTitles = new List<DVDTitle>();
+        private TagLib.File m_oFile;
 
         /// <summary>
         /// Reads the titles of the DVD whose VIDEO_TS.IFO is given. False when that file can't be
@@ -116,11 +129,79 @@ namespace HDX4MediaRevealLib
         }
 
         /// <summary>
+        /// The picture size and frame rate of the title set's video.
+        /// </summary>
+        public void GetTitleVideo(int iIndex, out int iWidth, out int iHeight, out double dFrameRate)
+        {
+            iWidth = m_oTitles[iIndex].iWidth;
+            iHeight = m_oTitles[iIndex].iHeight;
+            dFrameRate = m_oTitles[iIndex].dFrameRate;
+        }
+
+        /// <summary>
         /// Copy protection can't be seen without decoding, so none is reported.
         /// </summary>
         public bool IsCopyProtected()
         {
             return false;
+        }
+
+        /// <summary>
+        /// Reads the headers and tags of a video file. False when TagLibSharp can't read it.
+        /// </summary>
+        public bool OpenFile(string sFileName)
+        {
+            try
+            {
+                m_oFile = TagLib.File.Create(sFileName);
+            }
+            catch
+            {
+                m_oFile = null;
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The file's length in 100 ns units.
+        /// </summary>
+        public long GetDuration()
+        {
+            return m_oFile.Properties.Duration.Ticks;
+        }
+
+        /// <summary>
+        /// The bitrate is in kbps. A value that can't be read is 0: TagLibSharp reads neither the
+        /// frame rate nor the video bitrate.
+        /// </summary>
+        public void GetVideo(out int iWidth, out int iHeight, out double dFrameRate, out int iBitrate)
+        {
+            iWidth = m_oFile.Properties.VideoWidth;
+            iHeight = m_oFile.Properties.VideoHeight;
+            dFrameRate = 0;
+            iBitrate = 0;
+        }
+
+        /// <summary>
+        /// The bitrate is in kbps, the sample rate in Hz. A value that can't be read is 0.
+        /// </summary>
+        public void GetAudio(out int iBitrate, out int iSampleRate, out int iChannels)
+        {
+            iBitrate = m_oFile.Properties.AudioBitrate;
+            iSampleRate = m_oFile.Properties.AudioSampleRate;
+            iChannels = m_oFile.Properties.AudioChannels;
+        }
+
+        /// <summary>
+        /// A tag the file doesn't have is empty.
+        /// </summary>
+        public void GetTags(out string sTitle, out string sArtist, out string sAlbum, out string sComment)
+        {
+            sTitle = m_oFile.Tag.Title ?? "";
+            sArtist = m_oFile.Tag.FirstPerformer ?? "";
+            sAlbum = m_oFile.Tag.Album ?? "";
+            sComment = m_oFile.Tag.Comment ?? "";
         }
 
         /// <summary>
@@ -162,6 +243,13 @@ namespace HDX4MediaRevealLib
             }
             oTitle.sLanguages = Streams(a, 0x202, 8, "Audio ");
             oTitle.sSubpictures = Streams(a, 0x254, 6, "Subpicture ");
+            // The video attributes: bits 5-4 of the first byte give the standard (0 NTSC, 1 PAL),
+            // bits 4-3 of the second the coded size (720, 704, 352, or 352 at half height).
+            bool bPAL = ((a[0x200] >> 4) & 3) == 1;
+            int iSize = (a[0x201] >> 3) & 3;
+            oTitle.iWidth = new int[] { 720, 704, 352, 352 }[iSize];
+            oTitle.iHeight = (bPAL ? 576 : 480) / (iSize == 3 ? 2 : 1);
+            oTitle.dFrameRate = bPAL ? 25 : 29.97;
             return oTitle;
         }
 
