@@ -1,7 +1,7 @@
 // Stand-in for the HDX4 media player COM library (HDX4MediaPlayer2), which can't be had here: it
-// decodes and shows nothing. It keeps what it is told (the opened name, play state, position,
-// volume, mute, video window and its size) and answers from that; its duration is 0 and its
-// snapshot a blank frame of the window size. Plain managed code, no COM registration.
+// decodes, shows and plays nothing, so the window, volume, mute, play and pause calls change
+// nothing. It keeps the position and the window size and answers from them; its duration is 0 and
+// its snapshot a blank frame of the window size. Plain managed code, no COM registration.
 using System;
 using System.Runtime.InteropServices;
 
@@ -32,29 +32,14 @@ namespace HDX4MediaPlayer2
     [Guid("311E6389-9EC8-42B8-891C-49D88A8E3385")]
     public class HDX4MediaPlayer2ImplClass : HDX4MediaPlayer2Impl
     {
-        private enum EPlayState
-        {
-            Stopped,
-            Playing,
-            Paused
-        }
-
         public event OnStopEventHandler OnStop;
 
-        private string m_sName;
-        private EPlayState m_ePlayState = EPlayState.Stopped;
         private double m_dPosition;
-        private int m_iVolume;
-        private int m_iMute;
-        private int m_hVideoWindow;
-        private int m_hFullScreenOwner;
-        private bool m_bFullScreen;
         private int m_iWidth;
         private int m_iHeight;
 
         public void SetVideoWindow(int hWnd)
         {
-            m_hVideoWindow = hWnd;
         }
 
         public void SetWindowSize(int iWidth, int iHeight)
@@ -65,42 +50,32 @@ namespace HDX4MediaPlayer2
 
         public void SwitchIntoFullScreen(int iFullScreen, int hWnd)
         {
-            m_bFullScreen = iFullScreen != 0;
-            m_hFullScreenOwner = hWnd;
         }
 
         public void Open(string sName)
         {
-            m_sName = sName;
-            m_ePlayState = EPlayState.Stopped;
             m_dPosition = 0;
         }
 
         public void Close()
         {
-            m_sName = null;
-            m_ePlayState = EPlayState.Stopped;
             m_dPosition = 0;
         }
 
         public void Play()
         {
-            m_ePlayState = EPlayState.Playing;
         }
 
         public void Pause()
         {
-            m_ePlayState = EPlayState.Paused;
         }
 
         /// <summary>
-        /// Stopping rewinds, leaves fullscreen and raises OnStop.
+        /// Stopping rewinds and raises OnStop.
         /// </summary>
         public void Stop()
         {
-            m_ePlayState = EPlayState.Stopped;
             m_dPosition = 0;
-            m_bFullScreen = false;
             OnStop?.Invoke();
         }
 
@@ -124,12 +99,10 @@ namespace HDX4MediaPlayer2
 
         public void SetVolume(int iVolume)
         {
-            m_iVolume = iVolume;
         }
 
         public void SetMute(int iMute)
         {
-            m_iMute = iMute;
         }
 
         /// <summary>

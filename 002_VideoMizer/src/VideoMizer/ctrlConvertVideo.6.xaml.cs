@@ -975,13 +975,8 @@ namespace VideoMizer
         /// </summary>
         private static string FormatTime(double dSeconds)
         {
-            int iSecondsTemp = (int)dSeconds;
-            int iMinutesTemp = iSecondsTemp / 60;
-            iSecondsTemp = iSecondsTemp % 60;
-            int iHourTemp = iMinutesTemp / 60;
-            iMinutesTemp = iMinutesTemp % 60;
-
-            return String.Format("{0:D2}", iHourTemp) + ":" + String.Format("{0:D2}", iMinutesTemp) + ":" + String.Format("{0:D2}", iSecondsTemp);
+            int iSeconds = (int)dSeconds;
+            return String.Format("{0:D2}:{1:D2}:{2:D2}", iSeconds / 3600, iSeconds / 60 % 60, iSeconds % 60);
         }
     }
 }
