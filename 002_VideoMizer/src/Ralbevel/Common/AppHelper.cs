@@ -63,9 +63,8 @@ namespace Ralbevel.Common
                 catch (Exception) { }
             }
             registryPath = string.Format(@"Software\{0}\{1}", company, title);
-            // OpenSubKey with write access returns null when the key does not exist and does not
-            // create it. The try-wrapped helpers below then return defaults or skip the write.
-            currentUserRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(registryPath, true);
+            // CreateSubKey opens the key with write access, creating it on a first run.
+            currentUserRegistryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(registryPath);
         }
 
         ~AppHelper()
@@ -205,26 +204,26 @@ namespace Ralbevel.Common
         }
 
         /// <summary>
-        /// section is not used here. The value is written directly under the root key, and only
-        /// when it already exists as a String.
+        /// section is not used here. The value is written directly under the root key, when it
+        /// is new or already exists as a String.
         /// </summary>
         public void SetRegistyString(string section, string key, string value)
         {
             Microsoft.Win32.RegistryKey currentUserRegistryKey = this.currentUserRegistryKey;
-            if (currentUserRegistryKey.GetValueKind(key) == Microsoft.Win32.RegistryValueKind.String)
+            if (currentUserRegistryKey.GetValue(key) == null || currentUserRegistryKey.GetValueKind(key) == Microsoft.Win32.RegistryValueKind.String)
             {
                 currentUserRegistryKey.SetValue(key, value, Microsoft.Win32.RegistryValueKind.String);
             }
         }
 
         /// <summary>
-        /// Reads from the root key regardless of section, and a value stored with another kind
-        /// returns defaultValue.
+        /// Reads from the root key regardless of section, and a missing value or one stored with
+        /// another kind returns defaultValue.
         /// </summary>
         public int GetRegistyInt(string section, string key, int defaultValue = 0)
         {
             Microsoft.Win32.RegistryKey currentUserRegistryKey = this.currentUserRegistryKey;
-            if (currentUserRegistryKey.GetValueKind(key) == Microsoft.Win32.RegistryValueKind.DWord)
+            if (currentUserRegistryKey.GetValue(key) != null && currentUserRegistryKey.GetValueKind(key) == Microsoft.Win32.RegistryValueKind.DWord)
             {
                 return (int)currentUserRegistryKey.GetValue(key, defaultValue);
             }
@@ -232,12 +231,12 @@ namespace Ralbevel.Common
         }
 
         /// <summary>
-        /// Writes to the root key only, and only over a value that already exists as a DWord.
+        /// Writes to the root key only: a new value, or over one that already exists as a DWord.
         /// </summary>
         public void SetRegistyInt(string section, string key, int value)
         {
             Microsoft.Win32.RegistryKey currentUserRegistryKey = this.currentUserRegistryKey;
-            if (currentUserRegistryKey.GetValueKind(key) == Microsoft.Win32.RegistryValueKind.DWord)
+            if (currentUserRegistryKey.GetValue(key) == null || currentUserRegistryKey.GetValueKind(key) == Microsoft.Win32.RegistryValueKind.DWord)
             {
                 currentUserRegistryKey.SetValue(key, value, Microsoft.Win32.RegistryValueKind.DWord);
             }
