@@ -429,8 +429,8 @@ namespace VideoMizer
         // Функция запуска кодера на выполнение
         public void Run()
         {
-            // Both flags are reset before each run. Exceptions from EncRun are swallowed, so the
-            // caller sees none.
+            // Both flags are reset before each run. Exceptions from EncRun are not passed on:
+            // a failed run sets bErrorConvert.
             bAbortConvert = false;
             bErrorConvert = false;
             try
@@ -439,6 +439,7 @@ namespace VideoMizer
             }
             catch
             {
+                bErrorConvert = true;
             }
         }
 

@@ -875,7 +875,7 @@ namespace VideoMizer
             {
                 oPlayer.GetSnapshotInfo(out sizeCurPicture, out width, out height, out iStride, out iBPP, out iFrameNo);
 
-                IntPtr pBuffer = Marshal.AllocHGlobal(sizeCurPicture);
+                IntPtr pBuffer = IntPtr.Zero;
 
                 System.Drawing.Imaging.PixelFormat pixFpormat = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
 
@@ -897,21 +897,23 @@ namespace VideoMizer
                         return;
                 }
 
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height, pixFpormat);
-                Rectangle rect = new Rectangle(0, 0, width, height);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height, pixFpormat))
+                {
+                    Rectangle rect = new Rectangle(0, 0, width, height);
 
-                // The player writes straight into the locked bitmap memory using its stride, so
-                // padded rows line up.
-                System.Drawing.Imaging.BitmapData bmpData = bitmap.LockBits(rect, ImageLockMode.ReadWrite, bitmap.PixelFormat);
-                pBuffer = bmpData.Scan0;
+                    // The player writes straight into the locked bitmap memory using its stride, so
+                    // padded rows line up.
+                    System.Drawing.Imaging.BitmapData bmpData = bitmap.LockBits(rect, ImageLockMode.ReadWrite, bitmap.PixelFormat);
+                    pBuffer = bmpData.Scan0;
 
-                oPlayer.GetSnapshot(pBuffer.ToInt32(), bmpData.Width, bmpData.Height, bmpData.Stride);
-                // GDI+ does not save a bitmap while its bits are locked, so the unlock has to come
-                // before Save.
-                bitmap.UnlockBits(bmpData);
+                    oPlayer.GetSnapshot(pBuffer.ToInt32(), bmpData.Width, bmpData.Height, bmpData.Stride);
+                    // GDI+ does not save a bitmap while its bits are locked, so the unlock has to come
+                    // before Save.
+                    bitmap.UnlockBits(bmpData);
 
-                string TempFile = output;
-                bitmap.Save(TempFile, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    string TempFile = output;
+                    bitmap.Save(TempFile, System.Drawing.Imaging.ImageFormat.Jpeg);
+                }
             }
             catch
             {

@@ -498,10 +498,10 @@ namespace VideoMizer
 
             if (ChannelNode != null)
             {
-                // The channel choice is written only when the audio bitrate combo holds exactly
-                // six entries. Index 0 writes "3" and anything else writes "0", mirroring
+                // The channel choice is written only when SyncVideoProfile enabled the channel
+                // combo. Index 0 writes "3" and anything else writes "0", mirroring
                 // SyncVideoProfile.
-                if (comboAudioBitrate.Items.Count == 6)
+                if (comboChannels.IsEnabled)
                 {
                     if (comboChannels.SelectedIndex == 0)
                     {
@@ -527,12 +527,22 @@ namespace VideoMizer
             }
 
             // The user choice is written only when the profile lists bitrates, which is the same
-            // condition that enables the combo in SyncVideoProfile.
+            // condition that enables the combo in SyncVideoProfile. The combo shows at most the
+            // lowest, median and highest of them, so the choice is the shown rate's place in the
+            // profile's list.
             XmlNode bitrateNode = audioNode.SelectSingleNode("vBitrate/@vlValues");
             if (bitrateNode != null)
             {
+                MatchCollection vBitrates = Regex.Matches(bitrateNode.Value, @"(\w)([^;]*)");
+                int iBitrateChoice = 0;
+                for (int i = 0; i < vBitrates.Count; i++)
+                {
+                    if (Convert.ToInt32(vBitrates[i].Value, 10).Equals(comboAudioBitrate.SelectedItem))
+                        iBitrateChoice = i;
+                }
+
                 bitrateNode = audioNode.SelectSingleNode("vBitrate/@lUserChoice");
-                bitrateNode.Value = comboAudioBitrate.SelectedIndex.ToString();
+                bitrateNode.Value = iBitrateChoice.ToString();
             }
 
 

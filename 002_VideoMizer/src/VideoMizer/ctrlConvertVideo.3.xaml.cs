@@ -504,10 +504,10 @@ namespace VideoMizer {
             this.ctrlPreviewPlayer.ClosePlayerWindow();
             this.ctrlOriginalPlayer.ClosePlayerWindow();
             // The selected language and subpicture positions index into the item's ID collections,
-            // so both must be valid indexes. The start time is divided as an integer, dropping the
-            // remainder; for example, 25,000,000 becomes 2.
-            this.ctrlPreviewPlayer.miniPlayer_OpenDVD(currItem2.FileLink, currItem2.iTitle, ((int)(currItem2.ColLanguageIDs[currItem2.iSelectedLanguage])), ((int)(currItem2.ColSubpictureIDs[currItem2.iSelectedSubpicture])), (currItem2.lStartTime / 10000000), newEnhance, newEnhanceValue, newAutoColor, currItem2.Angle, this.mainWindow.ucSettings.sPreviewProfileLink);
-            this.ctrlOriginalPlayer.miniPlayer_OpenDVD(currItem2.FileLink, currItem2.iTitle, ((int)(currItem2.ColLanguageIDs[currItem2.iSelectedLanguage])), ((int)(currItem2.ColSubpictureIDs[currItem2.iSelectedSubpicture])), (currItem2.lStartTime / 10000000), false, 0, false, currItem2.Angle, this.mainWindow.ucSettings.sPreviewProfileLink);
+            // so both must be valid indexes. The start time goes from 100-nanosecond units to
+            // seconds; for example, 25,000,000 becomes 2.5.
+            this.ctrlPreviewPlayer.miniPlayer_OpenDVD(currItem2.FileLink, currItem2.iTitle, ((int)(currItem2.ColLanguageIDs[currItem2.iSelectedLanguage])), ((int)(currItem2.ColSubpictureIDs[currItem2.iSelectedSubpicture])), (currItem2.lStartTime / 10000000d), newEnhance, newEnhanceValue, newAutoColor, currItem2.Angle, this.mainWindow.ucSettings.sPreviewProfileLink);
+            this.ctrlOriginalPlayer.miniPlayer_OpenDVD(currItem2.FileLink, currItem2.iTitle, ((int)(currItem2.ColLanguageIDs[currItem2.iSelectedLanguage])), ((int)(currItem2.ColSubpictureIDs[currItem2.iSelectedSubpicture])), (currItem2.lStartTime / 10000000d), false, 0, false, currItem2.Angle, this.mainWindow.ucSettings.sPreviewProfileLink);
             if ((this.bDVDSelectionChanged == false)) {
                 this.ctrlPreviewPlayer.SetCurrentPosistion(lastPreviewPosistion2);
                 this.ctrlOriginalPlayer.SetCurrentPosistion(lastOriginalPosistion2);
@@ -566,12 +566,15 @@ namespace VideoMizer {
             this.eSourceType = eSOURCE_TYPE.SOURCE_TYPE_FILE;
             VideoFileListData.VideoFileListItem item = new VideoFileListData.VideoFileListItem();
             // The file name is the text after the last backslash, with the last extension removed.
-            // For example, "C:\v\clip.final.mp4" gives "clip.final" and the format "MP4". If the
-            // name has no dot, LastIndexOf returns -1 and Remove throws.
+            // For example, "C:\v\clip.final.mp4" gives "clip.final" and the format "MP4". A name
+            // with no dot is kept whole, with no format.
             string fileName = sInputFile.Remove(0, (sInputFile.LastIndexOf("\\") + 1));
-            fileName = fileName.Remove(fileName.LastIndexOf("."));
+            string fileTyp = "";
+            if (fileName.Contains(".")) {
+                fileTyp = fileName.Remove(0, (fileName.LastIndexOf(".") + 1));
+                fileName = fileName.Remove(fileName.LastIndexOf("."));
+            }
             item.FileName = fileName;
-            string fileTyp = sInputFile.Remove(0, (sInputFile.LastIndexOf(".") + 1));
             item.FileFormat = fileTyp.ToUpper();
             // MOV files are refused with a message when the system is not Windows 7 and QuickTime
             // was not found. Callers skip the null return, and each such file opens its own

@@ -428,10 +428,8 @@ namespace VideoMizer
                         // otherwise the thumbnail is taken at the title start.
                         if ((row.lDuration / 10000000) > mainWindow.ucSettings.thumbSlider.Value)
                             dStart = mainWindow.ucSettings.thumbSlider.Value;
-                        // Integer division happens before the value is added to the double, so the
-                        // start time is cut to whole seconds. For example, 25,000,000 adds 2, not
-                        // 2.5.
-                        dStart += row.lStartTime / 10000000;
+                        // The start time is added in seconds. For example, 25,000,000 adds 2.5.
+                        dStart += row.lStartTime / 10000000d;
                         HDX4VideoExplorer.IHDX4Thumbnail pThumb;
                         bool bOK = oThumb.GetThumbnailDVD(row.FileLink, row.iTitle, dStart, out pThumb);
                         int iWeight = -100;
@@ -737,8 +735,8 @@ namespace VideoMizer
             ObservableCollection<VideoDVDListData.VideoDVDListItem> items = listViewVideoDVD.ItemsSource as ObservableCollection<VideoDVDListData.VideoDVDListItem>;
             VideoDVDListData.VideoDVDListItem  row  = items  [iSelectedIndex];
             // Language and subpicture IDs are looked up by the row's selected indexes. The start
-            // is passed in whole seconds.
-            contrCutPlayer.miniPlayer_OpenDVD (row.FileLink, row.iTitle, (int)row.ColLanguageIDs [row.iSelectedLanguage], (int)row.ColSubpictureIDs [row.iSelectedSubpicture], row.lStartTime / 10000000, false, 0, false, 0, mainWindow.ucSettings.sPreviewProfileLink);
+            // is passed in seconds.
+            contrCutPlayer.miniPlayer_OpenDVD (row.FileLink, row.iTitle, (int)row.ColLanguageIDs [row.iSelectedLanguage], (int)row.ColSubpictureIDs [row.iSelectedSubpicture], row.lStartTime / 10000000d, false, 0, false, 0, mainWindow.ucSettings.sPreviewProfileLink);
         }
 
         public void HideVideoWindow()

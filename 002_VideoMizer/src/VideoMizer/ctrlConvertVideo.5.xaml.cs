@@ -897,6 +897,14 @@ namespace VideoMizer
 
                 bConvertCanceled = false;
 
+                // What the item before set for the progress info, and its output path, are
+                // cleared, since the steps below set them only where this item has them.
+                bConvertHDR = false;
+                bConvertAutoOptimize = false;
+                sConvertAngle = "";
+                sConvertCut = "";
+                sCurConvertPath = null;
+
                 string FileLink = videoItem.FileLink;
 
                 bool bEnhance = false;
@@ -1078,15 +1086,16 @@ namespace VideoMizer
                 btnConvertDone.Visibility = Visibility.Visible;
                 btnCancelConvert.Visibility = Visibility.Hidden;
 
-                // On cancel the user is asked before sCurConvertPath is deleted. Beep and shutdown
-                // happen only after a run that was not canceled.
+                // On cancel the user is asked before sCurConvertPath is deleted, unless the cancel
+                // came before the first progress report named it. Beep and shutdown happen only
+                // after a run that was not canceled.
                 if (bConvertCanceled)
                 {
                     bConvertCanceled = false;
 
                     wndDelResolution del = new wndDelResolution(null);
 
-                    if (del.ShowDialog() == true)
+                    if (sCurConvertPath != null && del.ShowDialog() == true)
                     {
                         File.Delete(sCurConvertPath);
                     }

@@ -320,13 +320,9 @@ namespace VideoMizer
             {
                 // The first NextValue call on a PerformanceCounter returns 0, so the first tick
                 // after start never triggers the warning. If the counter could not be configured,
-                // the call throws and the catch skips the tick.
+                // the call throws and the catch skips the tick. The _Total reading already spans
+                // all cores.
                 iCpuLoad = (int)this.cpuCounter.NextValue();
-                // On a multi-core machine the reading is doubled before the check. A truncated
-                // reading of 50 becomes 100 and passes the 99 threshold, while 49 becomes 98 and
-                // does not.
-                if( iCoreCount > 1 )
-                    iCpuLoad = iCpuLoad * 2;
                 
                 if( iCpuLoad >= 99 )
                 {
@@ -424,6 +420,7 @@ namespace VideoMizer
                     checkAutoFormat.IsChecked = false;
 
                 TextboxConvertPath.Text = (string)sKey.GetValue("Path");
+                sKey.Close();
             }
             catch
             {
@@ -460,6 +457,7 @@ namespace VideoMizer
                     sKey.SetValue("AutoFormat",    0, RegistryValueKind.DWord);
 
                 sKey.SetValue("Path",   TextboxConvertPath.Text);
+                sKey.Close();
             }
 
             // Each last-used folder is read in its own try, so a missing one leaves only that
@@ -469,6 +467,7 @@ namespace VideoMizer
                 RegistryKey sKey = Registry.CurrentUser.OpenSubKey(g_sSubKey);
 
                 sLastFileDir = (string)sKey.GetValue("LastFilePath");
+                sKey.Close();
             }
             catch
             {
@@ -478,6 +477,7 @@ namespace VideoMizer
                 RegistryKey sKey = Registry.CurrentUser.OpenSubKey(g_sSubKey);
 
                 sLastFolderDir = (string)sKey.GetValue("LastFolderPath");
+                sKey.Close();
             }
             catch
             {
@@ -487,6 +487,7 @@ namespace VideoMizer
                 RegistryKey sKey = Registry.CurrentUser.OpenSubKey(g_sSubKey);
 
                 sLastDVDDir = (string)sKey.GetValue("LastDVDPath");
+                sKey.Close();
             }
             catch
             {
@@ -541,6 +542,7 @@ namespace VideoMizer
                 sKey.SetValue("LastFolderPath", sLastFolderDir);
             if( sLastDVDDir != null )
                 sKey.SetValue("LastDVDPath", sLastDVDDir);
+            sKey.Close();
         }
 
         private void LoadVideoProfiles()

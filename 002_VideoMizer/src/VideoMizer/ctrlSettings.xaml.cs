@@ -184,6 +184,7 @@ namespace VideoMizer
                 masterKey.SetValue("ConvertOnly", 0, RegistryValueKind.DWord);
                 masterKey.SetValue("ConvOnlyValue", (int)sliderConvert.Value, RegistryValueKind.DWord);
             }
+            masterKey.Close();
            
             #endregion
         }
@@ -220,11 +221,13 @@ namespace VideoMizer
         }
 
         /// <summary>
-        /// Nothing is written here. Any dual-view change has already reached the main window
-        /// through the Checked/Unchecked handlers, and Cancel does not undo it.
+        /// Nothing is written here. The stored values are read back into the controls, so a
+        /// dual-view change that already reached the main window through the Checked/Unchecked
+        /// handlers is undone with the rest.
         /// </summary>
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
+            InitControl();
             mainWindow.btnShowConvertVideo_Click(null, null);
         }
 
@@ -324,6 +327,7 @@ namespace VideoMizer
 
             masterKey.SetValue("ConvertOnly", BoolToInt((bool)checkBoxConvertOnly.IsChecked), RegistryValueKind.DWord);
             masterKey.SetValue("ConvOnlyValue", (int)sliderConvert.Value, RegistryValueKind.DWord);
+            masterKey.Close();
             
             mainWindow.btnShowConvertVideo_Click(null, null);
         }

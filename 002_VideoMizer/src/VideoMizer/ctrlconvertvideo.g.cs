@@ -35,6 +35,11 @@ namespace VideoMizer {
                 }
 
                 bConvertCanceled = false;
+                bConvertHDR = false;
+                bConvertAutoOptimize = false;
+                sConvertAngle = "";
+                sConvertCut = "";
+                sCurConvertPath = null;
                 bool bEnhance = false;
                 int iEnhanceValue = 0;
                 bool bAutoColor = false;
@@ -100,8 +105,8 @@ namespace VideoMizer {
                 double dStartSeconds;
                 double dStopSeconds;
                 if (item.iNumberOfChapters == 0) {
-                    dStartSeconds = item.lStartTime / 10000000L;
-                    dStopSeconds = (item.lStartTime + item.lDuration) / 10000000L;
+                    dStartSeconds = item.lStartTime / 10000000d;
+                    dStopSeconds = (item.lStartTime + item.lDuration) / 10000000d;
                 } else {
                     dStartSeconds = 0d;
                     dStopSeconds = -1d;
@@ -158,7 +163,7 @@ namespace VideoMizer {
                 if (bConvertCanceled) {
                     bConvertCanceled = false;
                     wndDelResolution deleteDialog = new wndDelResolution(null);
-                    if (deleteDialog.ShowDialog().Value) {
+                    if (sCurConvertPath != null && deleteDialog.ShowDialog().Value) {
                         System.IO.File.Delete(sCurConvertPath);
                     }
                 } else {

@@ -164,7 +164,7 @@ namespace VideoMizer {
 		}
 
 		private void btnClose_Click(object sender, RoutedEventArgs e) {
-			this.DialogResult = false;
+			btnCancel_Click(sender, e);
 		}
 
 		private void updateProductProgressCallback(object sender, DownloadProgressChangedEventArgs e) {
@@ -179,6 +179,11 @@ namespace VideoMizer {
 			if(bCanceled) return;
 
 			btnDownload.IsEnabled = true;
+			// A failed download stays in the window with its reason, and may be tried again.
+			if(e.Error != null) {
+				txtUpdateInfo.Text = e.Error.Message;
+				return;
+			}
 			this.DialogResult = true;
 		}
 	}
