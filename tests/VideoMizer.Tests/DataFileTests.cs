@@ -15,7 +15,7 @@ namespace VideoMizer.Tests
     public class DataFileTests
     {
         internal static readonly string RepoRoot = FindRepoRoot();
-        private static readonly string DataDir = Path.Combine(RepoRoot, "002_VideoMizer", "src", "VideoMizer");
+        private static readonly string DataDir = Path.Combine(RepoRoot, "VideoMizer", "src", "VideoMizer");
 
         private static string FindRepoRoot()
         {
@@ -74,7 +74,7 @@ namespace VideoMizer.Tests
         {
             XmlElement root = Load("VideoMizer.xml");
 
-            List<string> paths = Directory.GetFiles(Path.Combine(RepoRoot, "002_VideoMizer", "src"), "*.cs", SearchOption.AllDirectories)
+            List<string> paths = Directory.GetFiles(Path.Combine(RepoRoot, "VideoMizer", "src"), "*.cs", SearchOption.AllDirectories)
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), "\"(/VideoMizer/[^\"]+)\"").Cast<Match>())
                 .Select(m => m.Groups[1].Value)
                 .Distinct()

@@ -16,7 +16,7 @@ namespace VideoMizer.Tests
         [Fact]
         public void SettingsAreCreatedOnAFirstRunAndReadBack()
         {
-            string exe = Directory.GetFiles(Path.Combine(DataFileTests.RepoRoot, "002_VideoMizer", "bin"), "VideoMizer.exe", SearchOption.AllDirectories).First();
+            string exe = Directory.GetFiles(Path.Combine(DataFileTests.RepoRoot, "VideoMizer", "bin"), "VideoMizer.exe", SearchOption.AllDirectories).First();
             Type type = Assembly.LoadFrom(exe).GetType("Ralbevel.Common.AppHelper", true);
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\Ralbevel Media\VideoMizer", false);
             object helper = Activator.CreateInstance(type, true);

@@ -20,10 +20,10 @@ namespace VideoMizer.Tests
         {
             string root = DataFileTests.RepoRoot;
             XmlDocument app = new XmlDocument();
-            app.Load(Path.Combine(root, "002_VideoMizer", "src", "VideoMizer", "App.xaml"));
+            app.Load(Path.Combine(root, "VideoMizer", "src", "VideoMizer", "App.xaml"));
             string page = app.DocumentElement.GetAttribute("StartupUri").ToLowerInvariant().Replace(".xaml", ".baml");
 
-            string exe = Directory.GetFiles(Path.Combine(root, "002_VideoMizer", "bin"), "VideoMizer.exe", SearchOption.AllDirectories).First();
+            string exe = Directory.GetFiles(Path.Combine(root, "VideoMizer", "bin"), "VideoMizer.exe", SearchOption.AllDirectories).First();
             using (PEReader pe = new PEReader(File.OpenRead(exe)))
             {
                 MetadataReader md = pe.GetMetadataReader();
