@@ -15,9 +15,7 @@ namespace HDX4VideoExplorer
 
     public enum EHDX4DSBCImageFileFormat : int
     {
-        HDX4DSBC_IFT_JPEG = 0,
-        ehdx4dsbcJPG = HDX4DSBC_IFT_JPEG,
-        image90 = HDX4DSBC_IFT_JPEG
+        HDX4DSBC_IFT_JPEG = 0
     }
 
     public interface IHDX4Thumbnail

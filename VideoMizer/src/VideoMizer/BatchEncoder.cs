@@ -194,12 +194,12 @@ namespace VideoMizer
                 IHDX4MediaConverterFilter flt = null;
                 // 1001 - Video Enhancer filter
                 mgr.CreateFilter(
-                    EBEProcessingFilterType.BE_PF_TYPE_VIDEO_ENHANCEMENT_FILTER,
+                    EBEProcessingFilterType.EEBPFT_VIDEO_ENHANCER,
                     out flt);
                 string name = null;
                 string description = null;
                 EBEProcessingFilterType FilterID = 
-                    EBEProcessingFilterType.BE_PROCESSING_FILTER_TYPE_UNDEFINED;
+                    EBEProcessingFilterType.EEBPFT_NONE;
                 // наборы параметров
                 IHDX4MediaConverterFiltersSettingsZones zones = null;
                 flt.GetDescription(out name, out description, out FilterID);
@@ -212,7 +212,7 @@ namespace VideoMizer
                 zones.AddZone(0, 0, out settings);
                 
                 // Understand which type of filter are we trying to contruct
-                EBEProcessingFilterType fltType = EBEProcessingFilterType.BE_PROCESSING_FILTER_TYPE_UNDEFINED;
+                EBEProcessingFilterType fltType = EBEProcessingFilterType.EEBPFT_NONE;
                 settings.GetID(out fltType);
 
                 IHDX4MCFVideoEnhancerSettings set = (IHDX4MCFVideoEnhancerSettings)settings;
@@ -231,12 +231,12 @@ namespace VideoMizer
                     // Rotation
                     IHDX4MediaConverterFilter flt1 = null;
                     mgr.CreateFilter(
-                        EBEProcessingFilterType.BE_PF_TYPE_ROTATION_FILTER,
+                        EBEProcessingFilterType.EEBPFT_VIDEO_ROTATE,
                         out flt1);
                     string name1 = null;
                     string description1 = null;
                     EBEProcessingFilterType FilterID1 =
-                        EBEProcessingFilterType.BE_PROCESSING_FILTER_TYPE_UNDEFINED;
+                        EBEProcessingFilterType.EEBPFT_NONE;
                     // наборы параметров
                     IHDX4MediaConverterFiltersSettingsZones zones1 = null;
                     flt1.GetDescription(out name1, out description1, out FilterID1);
@@ -246,7 +246,7 @@ namespace VideoMizer
                     zones1.AddZone(0, 0, out settings1);
 
                     // Understand which type of filter are we trying to contruct
-                    EBEProcessingFilterType fltType1 = EBEProcessingFilterType.BE_PROCESSING_FILTER_TYPE_UNDEFINED;
+                    EBEProcessingFilterType fltType1 = EBEProcessingFilterType.EEBPFT_NONE;
                     settings1.GetID(out fltType1);
                     
                     IHDX4MCFVideoRotarorSettings set1 = (IHDX4MCFVideoRotarorSettings)settings1;
@@ -348,12 +348,12 @@ namespace VideoMizer
                 IHDX4MediaConverterFilter flt = null;
                 // 1001 - Video Enhancer filter
                 mgr.CreateFilter(
-                    EBEProcessingFilterType.BE_PF_TYPE_VIDEO_ENHANCEMENT_FILTER,
+                    EBEProcessingFilterType.EEBPFT_VIDEO_ENHANCER,
                     out flt);
                 string name = null;
                 string description = null;
                 EBEProcessingFilterType FilterID =
-                    EBEProcessingFilterType.BE_PROCESSING_FILTER_TYPE_UNDEFINED;
+                    EBEProcessingFilterType.EEBPFT_NONE;
                 // наборы параметров
                 IHDX4MediaConverterFiltersSettingsZones zones = null;
                 flt.GetDescription(out name, out description, out FilterID);
@@ -363,7 +363,7 @@ namespace VideoMizer
                 zones.AddZone(0, 0, out settings);
 
                 // Understand which type of filter are we trying to contruct
-                EBEProcessingFilterType fltType = EBEProcessingFilterType.BE_PROCESSING_FILTER_TYPE_UNDEFINED;
+                EBEProcessingFilterType fltType = EBEProcessingFilterType.EEBPFT_NONE;
                 settings.GetID(out fltType);
 
                 IHDX4MCFVideoEnhancerSettings set = (IHDX4MCFVideoEnhancerSettings)settings;
@@ -377,12 +377,12 @@ namespace VideoMizer
                     // Rotation
                     IHDX4MediaConverterFilter flt1 = null;
                     mgr.CreateFilter(
-                        EBEProcessingFilterType.BE_PF_TYPE_ROTATION_FILTER,
+                        EBEProcessingFilterType.EEBPFT_VIDEO_ROTATE,
                         out flt1);
                     string name1 = null;
                     string description1 = null;
                     EBEProcessingFilterType FilterID1 =
-                        EBEProcessingFilterType.BE_PROCESSING_FILTER_TYPE_UNDEFINED;
+                        EBEProcessingFilterType.EEBPFT_NONE;
                     // наборы параметров
                     IHDX4MediaConverterFiltersSettingsZones zones1 = null;
                     flt1.GetDescription(out name1, out description1, out FilterID1);
@@ -392,7 +392,7 @@ namespace VideoMizer
                     zones1.AddZone(0, 0, out settings1);
 
                     // Understand which type of filter are we trying to contruct
-                    EBEProcessingFilterType fltType1 = EBEProcessingFilterType.BE_PROCESSING_FILTER_TYPE_UNDEFINED;
+                    EBEProcessingFilterType fltType1 = EBEProcessingFilterType.EEBPFT_NONE;
                     settings1.GetID(out fltType1);
 
                     IHDX4MCFVideoRotarorSettings set1 = (IHDX4MCFVideoRotarorSettings)settings1;

@@ -280,7 +280,7 @@ namespace VideoMizer
                     oManager.CreateProcessor((PelvoRix.EBEProcessingStreamType.ePST_Video), out oStreamJob1);
 
                     PelvoRix.IHDX4MediaConverterFilter oFilter1 = null;
-                    oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.ePFT_VideoEnhancer, out oFilter1);
+                    oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.EEBPFT_VIDEO_ENHANCER, out oFilter1);
 
                     string wcName1 = null;
                     string wcDescription1 = null;
@@ -293,10 +293,10 @@ namespace VideoMizer
                     PelvoRix.IHDX4MediaConverterFiltersSettings oFiltersSettings1 = null;
                     oFiltersSettingsZones1.AddZone(0, 0, out oFiltersSettings1);
 
-                    PelvoRix.EBEProcessingFilterType eFilterType1 = (PelvoRix.EBEProcessingFilterType)(-1);
+                    PelvoRix.EBEProcessingFilterType eFilterType1 = PelvoRix.EBEProcessingFilterType.EEBPFT_NONE;
                     oFiltersSettings1.GetID(out eFilterType1);
 
-                    // The cast relies on the filter having been created as ePFT_VideoEnhancer. An
+                    // The cast relies on the filter having been created as EEBPFT_VIDEO_ENHANCER. An
                     // object without that interface throws InvalidCastException, which the outer
                     // catch swallows.
                     PelvoRix.IHDX4MCFVideoEnhancerSettings oEnhancerSettings = (PelvoRix.IHDX4MCFVideoEnhancerSettings)oFiltersSettings1;
@@ -311,7 +311,7 @@ namespace VideoMizer
                     if (iAngle != 0)
                     {
                         PelvoRix.IHDX4MediaConverterFilter oFilter2 = null;
-                        oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.ePFT_VideoRotator, out oFilter2);
+                        oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.EEBPFT_VIDEO_ROTATE, out oFilter2);
 
                         string wcName2 = null;
                         string wcDescription2 = null;
@@ -324,7 +324,7 @@ namespace VideoMizer
                         PelvoRix.IHDX4MediaConverterFiltersSettings oFiltersSettings2 = null;
                         oFiltersSettingsZones2.AddZone(0, 0, out oFiltersSettings2);
 
-                        PelvoRix.EBEProcessingFilterType eFilterType2 = (PelvoRix.EBEProcessingFilterType)(-1);
+                        PelvoRix.EBEProcessingFilterType eFilterType2 = PelvoRix.EBEProcessingFilterType.EEBPFT_NONE;
                         oFiltersSettings2.GetID(out eFilterType2);
 
                         PelvoRix.IHDX4MCFVideoRotarorSettings oRotarorSettings = (PelvoRix.IHDX4MCFVideoRotarorSettings)oFiltersSettings2;
@@ -412,7 +412,7 @@ namespace VideoMizer
                     oManager.CreateProcessor((PelvoRix.EBEProcessingStreamType.ePST_Video), out oStreamJob1);
 
                     PelvoRix.IHDX4MediaConverterFilter oFilter1 = null;
-                    oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.ePFT_VideoEnhancer, out oFilter1);
+                    oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.EEBPFT_VIDEO_ENHANCER, out oFilter1);
 
                     string wcName1 = null;
                     string wcDescription1 = null;
@@ -425,7 +425,7 @@ namespace VideoMizer
                     PelvoRix.IHDX4MediaConverterFiltersSettings oFiltersSettings1 = null;
                     oFiltersSettingsZones1.AddZone(0, 0, out oFiltersSettings1);
 
-                    PelvoRix.EBEProcessingFilterType eFilterType1 = (PelvoRix.EBEProcessingFilterType)(-1);
+                    PelvoRix.EBEProcessingFilterType eFilterType1 = PelvoRix.EBEProcessingFilterType.EEBPFT_NONE;
                     oFiltersSettings1.GetID(out eFilterType1);
 
                     PelvoRix.IHDX4MCFVideoEnhancerSettings oEnhancerSettings = (PelvoRix.IHDX4MCFVideoEnhancerSettings)oFiltersSettings1;
@@ -438,7 +438,7 @@ namespace VideoMizer
                     if (iAngle != 0)
                     {
                         PelvoRix.IHDX4MediaConverterFilter oFilter2 = null;
-                        oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.ePFT_VideoRotator, out oFilter2);
+                        oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.EEBPFT_VIDEO_ROTATE, out oFilter2);
 
                         string wcName2 = null;
                         string wcDescription2 = null;
@@ -451,7 +451,7 @@ namespace VideoMizer
                         PelvoRix.IHDX4MediaConverterFiltersSettings oFiltersSettings2 = null;
                         oFiltersSettingsZones2.AddZone(0, 0, out oFiltersSettings2);
 
-                        PelvoRix.EBEProcessingFilterType eFilterType2 = (PelvoRix.EBEProcessingFilterType)(-1);
+                        PelvoRix.EBEProcessingFilterType eFilterType2 = PelvoRix.EBEProcessingFilterType.EEBPFT_NONE;
                         oFiltersSettings2.GetID(out eFilterType2);
 
                         PelvoRix.IHDX4MCFVideoRotarorSettings oRotarorSettings = (PelvoRix.IHDX4MCFVideoRotarorSettings)oFiltersSettings2;
@@ -540,7 +540,7 @@ namespace VideoMizer
                     oManager.CreateProcessor((PelvoRix.EBEProcessingStreamType.ePST_Video), out oStreamJob1);
 
                     PelvoRix.IHDX4MediaConverterFilter oFilter1 = null;
-                    oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.ePFT_VideoEnhancer, out oFilter1);
+                    oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.EEBPFT_VIDEO_ENHANCER, out oFilter1);
 
                     string wcName1 = null;
                     string wcDescription1 = null;
@@ -553,7 +553,7 @@ namespace VideoMizer
                     PelvoRix.IHDX4MediaConverterFiltersSettings oFiltersSettings1 = null;
                     oFiltersSettingsZones1.AddZone(0, 0, out oFiltersSettings1);
 
-                    PelvoRix.EBEProcessingFilterType eFilterType1 = (PelvoRix.EBEProcessingFilterType)(-1);
+                    PelvoRix.EBEProcessingFilterType eFilterType1 = PelvoRix.EBEProcessingFilterType.EEBPFT_NONE;
                     oFiltersSettings1.GetID(out eFilterType1);
 
                     PelvoRix.IHDX4MCFVideoEnhancerSettings oEnhancerSettings = (PelvoRix.IHDX4MCFVideoEnhancerSettings)oFiltersSettings1;
@@ -565,7 +565,7 @@ namespace VideoMizer
                     if (iAngle != 0)
                     {
                         PelvoRix.IHDX4MediaConverterFilter oFilter2 = null;
-                        oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.ePFT_VideoRotator, out oFilter2);
+                        oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.EEBPFT_VIDEO_ROTATE, out oFilter2);
 
                         string wcName2 = null;
                         string wcDescription2 = null;
@@ -578,7 +578,7 @@ namespace VideoMizer
                         PelvoRix.IHDX4MediaConverterFiltersSettings oFiltersSettings2 = null;
                         oFiltersSettingsZones2.AddZone(0, 0, out oFiltersSettings2);
 
-                        PelvoRix.EBEProcessingFilterType eFilterType2 = (PelvoRix.EBEProcessingFilterType)(-1);
+                        PelvoRix.EBEProcessingFilterType eFilterType2 = PelvoRix.EBEProcessingFilterType.EEBPFT_NONE;
                         oFiltersSettings2.GetID(out eFilterType2);
 
                         PelvoRix.IHDX4MCFVideoRotarorSettings oRotarorSettings = (PelvoRix.IHDX4MCFVideoRotarorSettings)oFiltersSettings2;
@@ -662,7 +662,7 @@ namespace VideoMizer
                     oManager.CreateProcessor((PelvoRix.EBEProcessingStreamType.ePST_Video), out oStreamJob1);
 
                     PelvoRix.IHDX4MediaConverterFilter oFilter1 = null;
-                    oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.ePFT_VideoEnhancer, out oFilter1);
+                    oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.EEBPFT_VIDEO_ENHANCER, out oFilter1);
 
                     string wcName1 = null;
                     string wcDescription1 = null;
@@ -675,7 +675,7 @@ namespace VideoMizer
                     PelvoRix.IHDX4MediaConverterFiltersSettings oFiltersSettings1 = null;
                     oFiltersSettingsZones1.AddZone(0, 0, out oFiltersSettings1);
 
-                    PelvoRix.EBEProcessingFilterType eFilterType1 = (PelvoRix.EBEProcessingFilterType)(-1);
+                    PelvoRix.EBEProcessingFilterType eFilterType1 = PelvoRix.EBEProcessingFilterType.EEBPFT_NONE;
                     oFiltersSettings1.GetID(out eFilterType1);
 
                     PelvoRix.IHDX4MCFVideoEnhancerSettings oEnhancerSettings = (PelvoRix.IHDX4MCFVideoEnhancerSettings)oFiltersSettings1;
@@ -687,7 +687,7 @@ namespace VideoMizer
                     if (iAngle != 0)
                     {
                         PelvoRix.IHDX4MediaConverterFilter oFilter2 = null;
-                        oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.ePFT_VideoRotator, out oFilter2);
+                        oManager.CreateFilter(PelvoRix.EBEProcessingFilterType.EEBPFT_VIDEO_ROTATE, out oFilter2);
 
                         string wcName2 = null;
                         string wcDescription2 = null;
@@ -700,7 +700,7 @@ namespace VideoMizer
                         PelvoRix.IHDX4MediaConverterFiltersSettings oFiltersSettings2 = null;
                         oFiltersSettingsZones2.AddZone(0, 0, out oFiltersSettings2);
 
-                        PelvoRix.EBEProcessingFilterType eFilterType2 = (PelvoRix.EBEProcessingFilterType)(-1);
+                        PelvoRix.EBEProcessingFilterType eFilterType2 = PelvoRix.EBEProcessingFilterType.EEBPFT_NONE;
                         oFiltersSettings2.GetID(out eFilterType2);
 
                         PelvoRix.IHDX4MCFVideoRotarorSettings oRotarorSettings = (PelvoRix.IHDX4MCFVideoRotarorSettings)oFiltersSettings2;

@@ -651,7 +651,7 @@ namespace VideoMizer {
                     bool iRetV1 = cVideoThumbnail.GetThumbnail(sInputFile, dwPicturePos, out video);
                     int i;
                     video.GetImageWeight(out i);
-                    video.Save(sThumbFilePath, HDX4VideoExplorer.EHDX4DSBCImageFileFormat.image90, 90);
+                    video.Save(sThumbFilePath, HDX4VideoExplorer.EHDX4DSBCImageFileFormat.HDX4DSBC_IFT_JPEG, 90);
                     item.CoverLink = sThumbFilePath;
                 } catch {
                     try {

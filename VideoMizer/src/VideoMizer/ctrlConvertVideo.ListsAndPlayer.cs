@@ -434,7 +434,7 @@ namespace VideoMizer
                         bool bOK = oThumb.GetThumbnailDVD(row.FileLink, row.iTitle, dStart, out pThumb);
                         int iWeight = -100;
                         pThumb.GetImageWeight(out iWeight);
-                        pThumb.Save(sFileE, HDX4VideoExplorer.EHDX4DSBCImageFileFormat.ehdx4dsbcJPG, 90);
+                        pThumb.Save(sFileE, HDX4VideoExplorer.EHDX4DSBCImageFileFormat.HDX4DSBC_IFT_JPEG, 90);
                         row.CoverLink = sFileE;
                     }
                     catch
