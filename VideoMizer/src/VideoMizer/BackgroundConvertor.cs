@@ -14,9 +14,7 @@ namespace VideoMizer {
 
 			if ((currentIndex % 2) == 0) {
 				// this is the opaque color
-				SolidColorBrush translucentBrush = new SolidColorBrush(Color.FromArgb(255, 128, 128, 128));
-
-				return translucentBrush;
+				return new SolidColorBrush(Colors.Gray);
 			} else {
 				return Brushes.White;
 			}

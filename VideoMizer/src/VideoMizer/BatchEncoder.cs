@@ -14,7 +14,7 @@ namespace VideoMizer
         /// <summary>
         /// Overwritten by every Add call, so the control passed last wins.
         /// </summary>
-        private ctrlConvertVideo mainWindow;
+        private ctrlConvertVideo ucConvertVideo;
         private CHDX4MediaConverterImpl oBatchEncoder;
 
         public bool bAbortConvert;
@@ -112,8 +112,8 @@ namespace VideoMizer
             }
 
             oBatchEncoder.OnEncStart += OnBatchEncoderStart;
-            oBatchEncoder.OnEncProgress += (iPercent, sOutputFile) => mainWindow.OnConvertProgress(iPercent, sOutputFile);
-            oBatchEncoder.OnEncStop += () => mainWindow.OnConvertStop();
+            oBatchEncoder.OnEncProgress += (iPercent, sOutputFile) => ucConvertVideo.OnConvertProgress(iPercent, sOutputFile);
+            oBatchEncoder.OnEncStop += () => ucConvertVideo.OnConvertStop();
             oBatchEncoder.OnEncError += OnBatchEncoderError;
         }
 
@@ -126,7 +126,7 @@ namespace VideoMizer
         public void AddVideoFile(ctrlConvertVideo ctrl, bool bOverwrite, string inputfile, string filename, string outputpath,
             string fileextension, string profilestring, double cutstart, double cutstop, bool bEnhance, int iEnhanceLevel, bool bAutoColor, int iAngle)
         {
-            mainWindow = ctrl;
+            ucConvertVideo = ctrl;
 
             // outputpath is concatenated directly, so it must already end with a separator.
             string sOutputFile = outputpath + filename + "." + fileextension;
@@ -286,7 +286,7 @@ namespace VideoMizer
         /// </summary>
         public void AddVideoDVD(ctrlConvertVideo ctrl, bool bOverwrite, string inputpath, int title, string outputpath, double start, double stop, int langIndex, int subpicIndex, string filename, string fileextension, string profilestring, double cutstart, double cutstop, bool bEnhance, int iEnhanceLevel, bool bAutoColor, int iAngle)
         {
-            mainWindow = ctrl;
+            ucConvertVideo = ctrl;
 
             string sOutputFile = outputpath + filename + "." + fileextension;
             FileInfo OutputFile = new FileInfo(sOutputFile);

@@ -374,19 +374,18 @@ namespace VideoMizer
                     if (this == mainWindow.ucConvertVideo.contrCutPlayer)
                     {
                         mainWindow.ucConvertVideo.playerCutSlider.Minimum = 0d;
-                        mainWindow.ucConvertVideo.playerCutSlider.Maximum = (double)dVal;
+                        mainWindow.ucConvertVideo.playerCutSlider.Maximum = dVal;
                         mainWindow.ucConvertVideo.playerCutSlider.Value = 0d;
                     }
                     else
                     {
                         mainWindow.ucConvertVideo.playerSlider.Minimum = 0d;
-                        mainWindow.ucConvertVideo.playerSlider.Maximum = (double)dVal;
+                        mainWindow.ucConvertVideo.playerSlider.Maximum = dVal;
                         mainWindow.ucConvertVideo.playerSlider.Value = 0d;
                     }
 
-                    double iValVol = mainWindow.ucConvertVideo.volSlider.Value;
                     // The slider value is truncated, so 49.8 becomes 49.
-                    PlayerSetVolume((int)iValVol);
+                    PlayerSetVolume((int)mainWindow.ucConvertVideo.volSlider.Value);
 
                     // Players other than contrCutPlayer start muted.
                     if (this != mainWindow.ucConvertVideo.contrCutPlayer)
@@ -488,18 +487,17 @@ namespace VideoMizer
                     if (this == mainWindow.ucConvertVideo.contrCutPlayer)
                     {
                         mainWindow.ucConvertVideo.playerCutSlider.Minimum = 0d;
-                        mainWindow.ucConvertVideo.playerCutSlider.Maximum = (double)dVal;
+                        mainWindow.ucConvertVideo.playerCutSlider.Maximum = dVal;
                         mainWindow.ucConvertVideo.playerCutSlider.Value = 0d;
                     }
                     else
                     {
                         mainWindow.ucConvertVideo.playerSlider.Minimum = 0d;
-                        mainWindow.ucConvertVideo.playerSlider.Maximum = (double)dVal;
+                        mainWindow.ucConvertVideo.playerSlider.Maximum = dVal;
                         mainWindow.ucConvertVideo.playerSlider.Value = 0d;
                     }
 
-                    double iValVol = mainWindow.ucConvertVideo.volSlider.Value;
-                    PlayerSetVolume((int)iValVol);
+                    PlayerSetVolume((int)mainWindow.ucConvertVideo.volSlider.Value);
 
                     ePlayState = ePLAY_STATE.PLAY_STATE_STOP;
                 }
@@ -622,18 +620,17 @@ namespace VideoMizer
                     if (this == mainWindow.ucConvertVideo.contrCutPlayer)
                     {
                         mainWindow.ucConvertVideo.playerCutSlider.Minimum = 0d;
-                        mainWindow.ucConvertVideo.playerCutSlider.Maximum = (double)dVal;
+                        mainWindow.ucConvertVideo.playerCutSlider.Maximum = dVal;
                         mainWindow.ucConvertVideo.playerCutSlider.Value = 0d;
                     }
                     else
                     {
                         mainWindow.ucConvertVideo.playerSlider.Minimum = 0d;
-                        mainWindow.ucConvertVideo.playerSlider.Maximum = (double)dVal;
+                        mainWindow.ucConvertVideo.playerSlider.Maximum = dVal;
                         mainWindow.ucConvertVideo.playerSlider.Value = 0d;
                     }
 
-                    double iValVol = mainWindow.ucConvertVideo.volSlider.Value;
-                    PlayerSetVolume((int)iValVol);
+                    PlayerSetVolume((int)mainWindow.ucConvertVideo.volSlider.Value);
 
                     if (this != mainWindow.ucConvertVideo.contrCutPlayer)
                         oPlayer.SetMute(1);
@@ -741,18 +738,17 @@ namespace VideoMizer
                     if (this == mainWindow.ucConvertVideo.contrCutPlayer)
                     {
                         mainWindow.ucConvertVideo.playerCutSlider.Minimum = 0d;
-                        mainWindow.ucConvertVideo.playerCutSlider.Maximum = (double)dVal;
+                        mainWindow.ucConvertVideo.playerCutSlider.Maximum = dVal;
                         mainWindow.ucConvertVideo.playerCutSlider.Value = 0d;
                     }
                     else
                     {
                         mainWindow.ucConvertVideo.playerSlider.Minimum = 0d;
-                        mainWindow.ucConvertVideo.playerSlider.Maximum = (double)dVal;
+                        mainWindow.ucConvertVideo.playerSlider.Maximum = dVal;
                         mainWindow.ucConvertVideo.playerSlider.Value = 0d;
                     }
 
-                    double iValVol = mainWindow.ucConvertVideo.volSlider.Value;
-                    PlayerSetVolume((int)iValVol);
+                    PlayerSetVolume((int)mainWindow.ucConvertVideo.volSlider.Value);
 
                     if (start > 0)
                         oPlayer.SetPlayPosition(start);
@@ -875,44 +871,40 @@ namespace VideoMizer
             {
                 oPlayer.GetSnapshotInfo(out sizeCurPicture, out width, out height, out iStride, out iBPP, out iFrameNo);
 
-                IntPtr pBuffer = IntPtr.Zero;
-
-                System.Drawing.Imaging.PixelFormat pixFpormat = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
+                System.Drawing.Imaging.PixelFormat pixFormat = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
 
                 switch (iBPP)
                 {
                     case 24:
-                        pixFpormat = System.Drawing.Imaging.PixelFormat.Format24bppRgb;
+                        pixFormat = System.Drawing.Imaging.PixelFormat.Format24bppRgb;
                         break;
                     case 16:
-                        pixFpormat = System.Drawing.Imaging.PixelFormat.Format16bppRgb565;
+                        pixFormat = System.Drawing.Imaging.PixelFormat.Format16bppRgb565;
                         break;
                     case 15:
-                        pixFpormat = System.Drawing.Imaging.PixelFormat.Format16bppRgb555;
+                        pixFormat = System.Drawing.Imaging.PixelFormat.Format16bppRgb555;
                         break;
                     case 32:
-                        pixFpormat = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
+                        pixFormat = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
                         break;
                     default:
                         return;
                 }
 
-                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height, pixFpormat))
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height, pixFormat))
                 {
                     Rectangle rect = new Rectangle(0, 0, width, height);
 
                     // The player writes straight into the locked bitmap memory using its stride, so
                     // padded rows line up.
                     System.Drawing.Imaging.BitmapData bmpData = bitmap.LockBits(rect, ImageLockMode.ReadWrite, bitmap.PixelFormat);
-                    pBuffer = bmpData.Scan0;
 
-                    oPlayer.GetSnapshot(pBuffer.ToInt32(), bmpData.Width, bmpData.Height, bmpData.Stride);
+                    oPlayer.GetSnapshot(bmpData.Scan0.ToInt32(), bmpData.Width, bmpData.Height, bmpData.Stride);
                     // GDI+ does not save a bitmap while its bits are locked, so the unlock has to come
                     // before Save.
                     bitmap.UnlockBits(bmpData);
 
-                    string TempFile = output;
-                    bitmap.Save(TempFile, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    bitmap.Save(output, System.Drawing.Imaging.ImageFormat.Jpeg);
                 }
             }
             catch
@@ -1038,7 +1030,7 @@ namespace VideoMizer
         /// </summary>
         public void PlayerSetVolume(int vol)
         {
-            double val = 10.0 * Math.Log((double)(vol / 100.0));
+            double val = 10.0 * Math.Log(vol / 100.0);
 
             // The clamp only bounds the low end. A negative vol gives NaN, which compares false
             // here and is not clamped.

@@ -78,9 +78,9 @@ namespace VideoMizer
         internal Border stackVolume;
         internal Slider volSlider;
         internal Button btnCapture;
-        internal Image iconPlayerStop2;
+        internal Image iconCapture;
         internal Button btnCut;
-        internal Image iconPlayerStop3;
+        internal Image iconCut;
         internal StackPanel stackZoom;
         internal TextBlock txtTabViewSize;
         internal Grid gridListview;
@@ -427,12 +427,12 @@ namespace VideoMizer
             stackVolume.Child = volSlider;
             btnCapture = new Button();
             btnCapture.Click += btnCapture_Click;
-            iconPlayerStop2 = new Image();
-            AddIconButton(dockPlayerButton, btnCapture, iconPlayerStop2, "Save screenshot");
+            iconCapture = new Image();
+            AddIconButton(dockPlayerButton, btnCapture, iconCapture, "Save screenshot");
             btnCut = new Button();
             btnCut.Click += btnCut_Click;
-            iconPlayerStop3 = new Image();
-            AddIconButton(dockPlayerButton, btnCut, iconPlayerStop3, "Cut video");
+            iconCut = new Image();
+            AddIconButton(dockPlayerButton, btnCut, iconCut, "Cut video");
             stackZoom = new StackPanel();
             PlaceChild(dockPlayerButton, stackZoom);
             txtTabViewSize = new TextBlock();
