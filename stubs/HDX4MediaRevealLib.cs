@@ -279,7 +279,7 @@ namespace HDX4MediaRevealLib
         {
             long lSeconds = Bcd(a[i]) * 3600 + Bcd(a[i + 1]) * 60 + Bcd(a[i + 2]);
             int iRate = (a[i + 3] >> 6) == 1 ? 25 : 30;
-            return lSeconds * 10000000 + Bcd(a[i + 3] & 0x3F) * 10000000L / iRate;
+            return lSeconds * System.TimeSpan.TicksPerSecond + Bcd(a[i + 3] & 0x3F) * System.TimeSpan.TicksPerSecond / iRate;
         }
 
         private static int Bcd(int b)

@@ -105,8 +105,8 @@ namespace VideoMizer {
                 double dStartSeconds;
                 double dStopSeconds;
                 if (item.iNumberOfChapters == 0) {
-                    dStartSeconds = item.lStartTime / 10000000d;
-                    dStopSeconds = (item.lStartTime + item.lDuration) / 10000000d;
+                    dStartSeconds = item.lStartTime / (double)System.TimeSpan.TicksPerSecond;
+                    dStopSeconds = (item.lStartTime + item.lDuration) / (double)System.TimeSpan.TicksPerSecond;
                 } else {
                     dStartSeconds = 0d;
                     dStopSeconds = -1d;
@@ -231,7 +231,7 @@ namespace VideoMizer {
 
             txtInfoOutput.Text = "Video: " + sResolution + ", " + iVideoRate.ToString() + " kbps, " + sFramerate + " fps; Audio: " + sChannels + ", " + comboAudioBitrate.Text + " kbps, " + comboSamplerate.Text + " Hz";
             if (checkAutoFormat.IsChecked == true) {
-                txtInfoOutput.Text = TheAutomaticString;
+                txtInfoOutput.Text = sAutoOptimizeText;
             }
 
             if (bConvertEnhance) {

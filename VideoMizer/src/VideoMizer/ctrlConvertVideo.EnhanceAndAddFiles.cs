@@ -506,8 +506,8 @@ namespace VideoMizer {
             // The selected language and subpicture positions index into the item's ID collections,
             // so both must be valid indexes. The start time goes from 100-nanosecond units to
             // seconds; for example, 25,000,000 becomes 2.5.
-            this.ctrlPreviewPlayer.miniPlayer_OpenDVD(currItem2.FileLink, currItem2.iTitle, ((int)(currItem2.ColLanguageIDs[currItem2.iSelectedLanguage])), ((int)(currItem2.ColSubpictureIDs[currItem2.iSelectedSubpicture])), (currItem2.lStartTime / 10000000d), newEnhance, newEnhanceValue, newAutoColor, currItem2.Angle, this.mainWindow.ucSettings.sPreviewProfileLink);
-            this.ctrlOriginalPlayer.miniPlayer_OpenDVD(currItem2.FileLink, currItem2.iTitle, ((int)(currItem2.ColLanguageIDs[currItem2.iSelectedLanguage])), ((int)(currItem2.ColSubpictureIDs[currItem2.iSelectedSubpicture])), (currItem2.lStartTime / 10000000d), false, 0, false, currItem2.Angle, this.mainWindow.ucSettings.sPreviewProfileLink);
+            this.ctrlPreviewPlayer.miniPlayer_OpenDVD(currItem2.FileLink, currItem2.iTitle, ((int)(currItem2.ColLanguageIDs[currItem2.iSelectedLanguage])), ((int)(currItem2.ColSubpictureIDs[currItem2.iSelectedSubpicture])), (currItem2.lStartTime / (double)TimeSpan.TicksPerSecond), newEnhance, newEnhanceValue, newAutoColor, currItem2.Angle, this.mainWindow.ucSettings.sPreviewProfileLink);
+            this.ctrlOriginalPlayer.miniPlayer_OpenDVD(currItem2.FileLink, currItem2.iTitle, ((int)(currItem2.ColLanguageIDs[currItem2.iSelectedLanguage])), ((int)(currItem2.ColSubpictureIDs[currItem2.iSelectedSubpicture])), (currItem2.lStartTime / (double)TimeSpan.TicksPerSecond), false, 0, false, currItem2.Angle, this.mainWindow.ucSettings.sPreviewProfileLink);
             if ((this.bDVDSelectionChanged == false)) {
                 this.ctrlPreviewPlayer.SetCurrentPosistion(lastPreviewPosistion2);
                 this.ctrlOriginalPlayer.SetCurrentPosistion(lastOriginalPosistion2);

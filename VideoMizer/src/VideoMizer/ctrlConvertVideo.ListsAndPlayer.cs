@@ -426,10 +426,10 @@ namespace VideoMizer
                         // 10,000,000 gives whole seconds. For example, 36,000,000,000 becomes 3600
                         // s. The slider offset is used only if the title is longer than it;
                         // otherwise the thumbnail is taken at the title start.
-                        if ((row.lDuration / 10000000) > mainWindow.ucSettings.thumbSlider.Value)
+                        if ((row.lDuration / TimeSpan.TicksPerSecond) > mainWindow.ucSettings.thumbSlider.Value)
                             dStart = mainWindow.ucSettings.thumbSlider.Value;
                         // The start time is added in seconds. For example, 25,000,000 adds 2.5.
-                        dStart += row.lStartTime / 10000000d;
+                        dStart += row.lStartTime / (double)TimeSpan.TicksPerSecond;
                         HDX4VideoExplorer.IHDX4Thumbnail pThumb;
                         bool bOK = oThumb.GetThumbnailDVD(row.FileLink, row.iTitle, dStart, out pThumb);
                         int iWeight = -100;
@@ -736,7 +736,7 @@ namespace VideoMizer
             VideoDVDListData.VideoDVDListItem  row  = items  [iSelectedIndex];
             // Language and subpicture IDs are looked up by the row's selected indexes. The start
             // is passed in seconds.
-            contrCutPlayer.miniPlayer_OpenDVD (row.FileLink, row.iTitle, (int)row.ColLanguageIDs [row.iSelectedLanguage], (int)row.ColSubpictureIDs [row.iSelectedSubpicture], row.lStartTime / 10000000d, false, 0, false, 0, mainWindow.ucSettings.sPreviewProfileLink);
+            contrCutPlayer.miniPlayer_OpenDVD (row.FileLink, row.iTitle, (int)row.ColLanguageIDs [row.iSelectedLanguage], (int)row.ColSubpictureIDs [row.iSelectedSubpicture], row.lStartTime / (double)TimeSpan.TicksPerSecond, false, 0, false, 0, mainWindow.ucSettings.sPreviewProfileLink);
         }
 
         public void HideVideoWindow()

@@ -109,10 +109,10 @@ namespace VideoMizer
 
             encoderNode = rootNode.SelectSingleNode("m_CmDevice/vDeviceScreenSizes");
 
-            int iScreenRateSize = encoderNode.ChildNodes.Count;
-            string[] vScrSizes = new string[iScreenRateSize];
+            int iScreenSizeCount = encoderNode.ChildNodes.Count;
+            string[] vScrSizes = new string[iScreenSizeCount];
 
-            for (int i = 0; i < iScreenRateSize; i++)
+            for (int i = 0; i < iScreenSizeCount; i++)
             {
                 XmlNode node = encoderNode.ChildNodes[i];
                 String sScr = node.SelectSingleNode("@sName").Value;
@@ -124,21 +124,21 @@ namespace VideoMizer
             // The profile must list at least one size, otherwise indexing [0] throws. A single
             // entry serves as min, median and max.
             sScrMinSize = vScrSizes[0];
-            sScrMaxSize = vScrSizes[iScreenRateSize - 1];
+            sScrMaxSize = vScrSizes[iScreenSizeCount - 1];
 
             // Middle index by integer division: 5 sizes give index 2 and 4 sizes give index 2.
-            int iScrMedidx = iScreenRateSize / 2;
+            int iScrMedidx = iScreenSizeCount / 2;
             sScrMedSize = vScrSizes[iScrMedidx];
 
 
-            if (iScreenRateSize == 1)
+            if (iScreenSizeCount == 1)
             {
                 comboScreensize.Items.Clear();
                 comboScreensize.Items.Add(sScrMinSize);
 
                 comboScreensize.SelectedIndex = 0;
             }
-            else if (iScreenRateSize == 2)
+            else if (iScreenSizeCount == 2)
             {
 
                 comboScreensize.Items.Clear();
@@ -288,21 +288,21 @@ namespace VideoMizer
             {
                 MatchCollection vBitrates = Regex.Matches(sBitrates, @"(\w)([^;]*)");
 
-                int[] vbitrates = new int[vBitrates.Count];
+                int[] vBitrateValues = new int[vBitrates.Count];
                 for (int i = 0; i < vBitrates.Count; i++)
                 {
                     string sRate = vBitrates[i].Value;
 
                     // Audio bitrates are used as listed, with no division by 1000 as for frame
                     // rates.
-                    vbitrates[i] = Convert.ToInt32(sRate, 10);
+                    vBitrateValues[i] = Convert.ToInt32(sRate, 10);
                 }
 
-                iAminBitrate = vbitrates[0];
-                iAmaxBitrate = vbitrates[vBitrates.Count - 1];
+                iAminBitrate = vBitrateValues[0];
+                iAmaxBitrate = vBitrateValues[vBitrates.Count - 1];
 
                 int iAmedidx = vBitrates.Count / 2;
-                iAmedBitrate = vbitrates[iAmedidx];
+                iAmedBitrate = vBitrateValues[iAmedidx];
 
                 comboAudioBitrate.IsEnabled = true;
 
@@ -575,16 +575,16 @@ namespace VideoMizer
                 }
             }
 
-            XmlNode MaxFramerate = rootNode.SelectSingleNode("m_CmFile/bChangeFrameRate/@value");
-            if (MaxFramerate != null)
+            XmlNode changeframerate = rootNode.SelectSingleNode("m_CmFile/bChangeFrameRate/@value");
+            if (changeframerate != null)
             {
                 if (comboKeepFramerate.SelectedIndex == 0)
                 {
-                    MaxFramerate.Value = "0";
+                    changeframerate.Value = "0";
                 }
                 else
                 {
-                    MaxFramerate.Value = "1";
+                    changeframerate.Value = "1";
                 }
             }
 
@@ -595,12 +595,10 @@ namespace VideoMizer
                 // combo text must be a plain integer.
                 iMaxFileSize = (int)(iMaxFileSize * 0.7);
 
-                int iDesiredFileSize = iMaxFileSize;
-
                 XmlNode filesize = rootNode.SelectSingleNode("m_CmFile/llSplittingSize/@value");
                 if (filesize != null)
                 {
-                    filesize.Value = iDesiredFileSize.ToString();
+                    filesize.Value = iMaxFileSize.ToString();
                 }
 
                 // Only touched when splitting is chosen, which is any entry other than index 0.
@@ -808,8 +806,8 @@ namespace VideoMizer
             {
                 if (gridPreview.Opacity == 0)
                 {
-                    Storyboard clockOut = (Storyboard)(this.FindResource("TimelineViewIn"));
-                    clockOut.Begin(this);
+                    Storyboard clockIn = (Storyboard)(this.FindResource("TimelineViewIn"));
+                    clockIn.Begin(this);
                 }
 
                 if (IsVideoWindowFree())
@@ -875,8 +873,8 @@ namespace VideoMizer
             {
                 if (gridListview.Opacity == 0)
                 {
-                    Storyboard clockOut = (Storyboard)(this.FindResource("TimelineListIn"));
-                    clockOut.Begin(this);
+                    Storyboard clockIn = (Storyboard)(this.FindResource("TimelineListIn"));
+                    clockIn.Begin(this);
                 }
             }
         }
@@ -906,11 +904,11 @@ namespace VideoMizer
             btnToggleCompare.Visibility = Visibility.Visible;
 
             // Tips                              
-            String sAppDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
-            sAppDirectory += "VideoMizer.xml";
+            String sLanguageFile = System.AppDomain.CurrentDomain.BaseDirectory;
+            sLanguageFile += "VideoMizer.xml";
 
             XmlDocument appDoc = new XmlDocument();
-            appDoc.Load(sAppDirectory);
+            appDoc.Load(sLanguageFile);
             XmlElement rootNode = appDoc.DocumentElement;
 
             // The tip text is read from VideoMizer.xml beside the executable on each click. The
@@ -954,11 +952,11 @@ namespace VideoMizer
 
 
             // Tips                              
-            String sAppDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
-            sAppDirectory += "VideoMizer.xml";
+            String sLanguageFile = System.AppDomain.CurrentDomain.BaseDirectory;
+            sLanguageFile += "VideoMizer.xml";
 
             XmlDocument appDoc = new XmlDocument();
-            appDoc.Load(sAppDirectory);
+            appDoc.Load(sLanguageFile);
             XmlElement rootNode = appDoc.DocumentElement;
 
             XmlNode tipsNode = rootNode.SelectSingleNode("/VideoMizer/Menu/@MENU_VIEW_DUAL");

@@ -78,7 +78,7 @@ namespace VideoMizer
             CLSCTX_ALL = 0x17
         }
 
-        private Window1 mainWindow = null as Window1;
+        private Window1 mainWindow = null;
 
         private bool bAppInitialized = false;
 
@@ -178,7 +178,7 @@ namespace VideoMizer
         private int         iConvertSliderValue = 0;
         private bool        bConvertAutoColor = false;
         private bool        bConvertHDR = false;
-        private string      TheAutomaticString = "";
+        private string      sAutoOptimizeText = "";
 
         #endregion
 
@@ -216,8 +216,7 @@ namespace VideoMizer
 
             // Remove(0, Length - 1) keeps only the last character. A backslash is appended unless
             // one is already there, so file names can be concatenated directly.
-            string tempUser = stdUserFolder.Remove(0, stdUserFolder.Length - 1);
-            if( tempUser == "\\")
+            if( stdUserFolder.Remove(0, stdUserFolder.Length - 1) == "\\")
                 stdUserFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             else
                 stdUserFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\";
@@ -282,9 +281,9 @@ namespace VideoMizer
 
                 XmlElement root = xml.DocumentElement;
                 // If the file or the attribute is missing, the null node throws inside the try and
-                // TheAutomaticString stays empty.
+                // sAutoOptimizeText stays empty.
                 XmlNode enhAutoOpt = root.SelectSingleNode("/VideoMizer/Convert/Photo/@TXT_ENHANCE_AUTO_OPTIMIZE");
-				TheAutomaticString = enhAutoOpt.Value;
+				sAutoOptimizeText = enhAutoOpt.Value;
             }
             catch
             {
@@ -383,11 +382,11 @@ namespace VideoMizer
         /// </summary>
         private void LoadSettings()
         {
-            string g_sSubKey = mainWindow.g_sAppRegKey + "\\Video";
+            string sRegKey = mainWindow.g_sAppRegKey + "\\Video";
 
             try
             {
-                RegistryKey sKey = Registry.CurrentUser.OpenSubKey(g_sSubKey);
+                RegistryKey sKey = Registry.CurrentUser.OpenSubKey(sRegKey);
 
                 comboFormat.SelectedIndex    = (int)sKey.GetValue("Format");
                 comboType.SelectedIndex      = (int)sKey.GetValue("Type");
@@ -424,7 +423,7 @@ namespace VideoMizer
             }
             catch
             {
-                RegistryKey sKey = Registry.CurrentUser.CreateSubKey(g_sSubKey);
+                RegistryKey sKey = Registry.CurrentUser.CreateSubKey(sRegKey);
 
                 sKey.SetValue("Format",         comboFormat.SelectedIndex, RegistryValueKind.DWord);
                 sKey.SetValue("Type",           comboType.SelectedIndex, RegistryValueKind.DWord);
@@ -464,7 +463,7 @@ namespace VideoMizer
             // field null. SaveSettings skips null fields, so a previously stored value is kept.
             try
             {
-                RegistryKey sKey = Registry.CurrentUser.OpenSubKey(g_sSubKey);
+                RegistryKey sKey = Registry.CurrentUser.OpenSubKey(sRegKey);
 
                 sLastFileDir = (string)sKey.GetValue("LastFilePath");
                 sKey.Close();
@@ -474,7 +473,7 @@ namespace VideoMizer
             }
             try
             {
-                RegistryKey sKey = Registry.CurrentUser.OpenSubKey(g_sSubKey);
+                RegistryKey sKey = Registry.CurrentUser.OpenSubKey(sRegKey);
 
                 sLastFolderDir = (string)sKey.GetValue("LastFolderPath");
                 sKey.Close();
@@ -484,7 +483,7 @@ namespace VideoMizer
             }
             try
             {
-                RegistryKey sKey = Registry.CurrentUser.OpenSubKey(g_sSubKey);
+                RegistryKey sKey = Registry.CurrentUser.OpenSubKey(sRegKey);
 
                 sLastDVDDir = (string)sKey.GetValue("LastDVDPath");
                 sKey.Close();
@@ -496,10 +495,10 @@ namespace VideoMizer
 
         private void SaveSettings()
         {
-            string g_sSubKey = mainWindow.g_sAppRegKey + "\\Video";
+            string sRegKey = mainWindow.g_sAppRegKey + "\\Video";
 
             // CreateSubKey opens the key for writing, creating it on the first save.
-            RegistryKey sKey = Registry.CurrentUser.CreateSubKey(g_sSubKey);
+            RegistryKey sKey = Registry.CurrentUser.CreateSubKey(sRegKey);
 
             sKey.SetValue("Format",         comboFormat.SelectedIndex, RegistryValueKind.DWord);
             sKey.SetValue("Type",           comboType.SelectedIndex, RegistryValueKind.DWord);
