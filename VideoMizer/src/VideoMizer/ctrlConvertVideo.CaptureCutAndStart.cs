@@ -345,10 +345,10 @@ namespace VideoMizer
 
                 iSecondsTemp = (int)dStartPosition;
                 
-                iMinutesTemp = (int)(iSecondsTemp / 60);
+                iMinutesTemp = iSecondsTemp / 60;
                 iSecondsTemp = iSecondsTemp % 60;
                 
-                iHourTemp = (int)(iMinutesTemp / 60);
+                iHourTemp = iMinutesTemp / 60;
                 iMinutesTemp = iMinutesTemp % 60;
 
                 string tbH = String.Format("{0:D2}", iHourTemp);
@@ -369,10 +369,10 @@ namespace VideoMizer
 
                 iSecondsTemp = (int)dStopPosition;
 
-                iMinutesTemp = (int)(iSecondsTemp / 60);
+                iMinutesTemp = iSecondsTemp / 60;
                 iSecondsTemp = iSecondsTemp % 60;
 
-                iHourTemp = (int)(iMinutesTemp / 60);
+                iHourTemp = iMinutesTemp / 60;
                 iMinutesTemp = iMinutesTemp % 60;
 
                 string tbH = String.Format("{0:D2}", iHourTemp);
@@ -398,10 +398,10 @@ namespace VideoMizer
 
                     iSecondsTemp = (int)dDuration;
 
-                    iMinutesTemp = (int)(iSecondsTemp / 60);
+                    iMinutesTemp = iSecondsTemp / 60;
                     iSecondsTemp = iSecondsTemp % 60;
 
-                    iHourTemp = (int)(iMinutesTemp / 60);
+                    iHourTemp = iMinutesTemp / 60;
                     iMinutesTemp = iMinutesTemp % 60;
 
                     string tbH = String.Format("{0:D2}", iHourTemp);
@@ -905,8 +905,6 @@ namespace VideoMizer
                 sConvertCut = "";
                 sCurConvertPath = null;
 
-                string FileLink = videoItem.FileLink;
-
                 bool bEnhance = false;
                 int iSliderValue = 0;
                 bool bAutoColor = false;
@@ -973,11 +971,11 @@ namespace VideoMizer
                 }
 
 
-            bool eKeepFilenameBool = false;
+            bool bKeepFilename = false;
             // Convert.ToBoolean treats a null IsChecked as false.
             if (Convert.ToBoolean(mainWindow.ucSettings.radioKeepName.IsChecked))
             {
-                eKeepFilenameBool = true ;
+                bKeepFilename = true ;
             }
 
             string add = null;
@@ -1033,7 +1031,7 @@ namespace VideoMizer
             }
 
                 cEncoder.AddVideoFile(this, 
-                                      eKeepFilenameBool, 
+                                      bKeepFilename, 
                                       videoItem.FileLink,
 									  NewFileName,								
 									  TextboxConvertPath.Text,

@@ -333,14 +333,14 @@ namespace VideoMizer {
             if ((this.bAppInitialized == false)) {
                 return;
             }
-            string message = System.AppDomain.CurrentDomain.BaseDirectory;
-            message = (message + "VideoMizer.xml");
+            string sLanguageFile = System.AppDomain.CurrentDomain.BaseDirectory;
+            sLanguageFile = (sLanguageFile + "VideoMizer.xml");
             System.Xml.XmlDocument xmlLang = new System.Xml.XmlDocument();
             // The language file is re-read on every call. With no resolver set, it never fetches
             // external entities. The attributes looked up must exist, since .Value is read from
             // the result without a null check.
             xmlLang.XmlResolver = null;
-            xmlLang.Load(message);
+            xmlLang.Load(sLanguageFile);
             System.Xml.XmlElement root = xmlLang.DocumentElement;
             if (this.checkEnhance.IsChecked.GetValueOrDefault()) {
                 System.Xml.XmlNode autoColorNode = root.SelectSingleNode("/VideoMizer/Convert/Photo/@TXT_ENHANCE_AUTOCOLOR");
@@ -582,11 +582,11 @@ namespace VideoMizer {
             if ((((fileTyp.ToLower() == "mov") 
                         && (this.mainWindow.g_bIsWindows7 == false)) 
                         && (this.mainWindow.g_bQTFound == false))) {
-                string message = System.AppDomain.CurrentDomain.BaseDirectory;
-                message = (message + "VideoMizer.xml");
+                string sLanguageFile = System.AppDomain.CurrentDomain.BaseDirectory;
+                sLanguageFile = (sLanguageFile + "VideoMizer.xml");
                 System.Xml.XmlDocument xmlLang = new System.Xml.XmlDocument();
                 xmlLang.XmlResolver = null;
-                xmlLang.Load(message);
+                xmlLang.Load(sLanguageFile);
                 System.Xml.XmlElement root = xmlLang.DocumentElement;
                 System.Xml.XmlNode langNode = root.SelectSingleNode("/VideoMizer/Messages/@TXT_NO_QT");
                 VideoMizer.wndMessage cWndQTMessage = new VideoMizer.wndMessage(langNode.Value);
@@ -617,8 +617,7 @@ namespace VideoMizer {
             // KB", and files under 1024 bytes show "0 KB".
             lVkb = (lVkb / 1024);
             item.FileSize = (lVkb.ToString() + " KB");
-            System.DateTime lastWriteTime = cFile.LastWriteTime;
-            item.FileDateLastChanged = lastWriteTime.ToShortDateString();
+            item.FileDateLastChanged = cFile.LastWriteTime.ToShortDateString();
             item.CreateTime = cFile.CreationTime;
             item.WriteTime = cFile.LastWriteTime;
             item.AccessTime = cFile.LastAccessTime;
@@ -640,15 +639,15 @@ namespace VideoMizer {
                     sThumbFileName = (sThumbFileName + ".jpg");
                     string sThumbFilePath = (this.sThumbPath + sThumbFileName);
                     VideoThumbnail cVideoThumbnail = new VideoThumbnail();
-                    double dwPicturePos = 0;
+                    double dPicturePos = 0;
                     // The slider position is used only when the clip is longer than it; otherwise
                     // the first frame is taken. For example, with a duration of 5 and a slider at
                     // 10, the position is 0.
                     if ((this.cMedia.lFileDuration > this.mainWindow.ucSettings.thumbSlider.Value)) {
-                        dwPicturePos = this.mainWindow.ucSettings.thumbSlider.Value;
+                        dPicturePos = this.mainWindow.ucSettings.thumbSlider.Value;
                     }
                     HDX4VideoExplorer.IHDX4Thumbnail video;
-                    bool iRetV1 = cVideoThumbnail.GetThumbnail(sInputFile, dwPicturePos, out video);
+                    cVideoThumbnail.GetThumbnail(sInputFile, dPicturePos, out video);
                     int i;
                     video.GetImageWeight(out i);
                     video.Save(sThumbFilePath, HDX4VideoExplorer.EHDX4DSBCImageFileFormat.HDX4DSBC_IFT_JPEG, 90);
@@ -695,11 +694,11 @@ namespace VideoMizer {
             }
             this.listViewVideoFiles.Visibility = Visibility.Visible;
             this.listViewVideoDVD.Visibility = Visibility.Hidden;
-            string message = System.AppDomain.CurrentDomain.BaseDirectory;
-            message = (message + "VideoMizer.xml");
+            string sLanguageFile = System.AppDomain.CurrentDomain.BaseDirectory;
+            sLanguageFile = (sLanguageFile + "VideoMizer.xml");
             System.Xml.XmlDocument xmlLang = new System.Xml.XmlDocument();
             xmlLang.XmlResolver = null;
-            xmlLang.Load(message);
+            xmlLang.Load(sLanguageFile);
             System.Xml.XmlElement root = xmlLang.DocumentElement;
             System.Xml.XmlNode langNode = root.SelectSingleNode("/VideoMizer/Messages/@TXT_LOADING_FILES");
             VideoMizer.wndMessage cWndLoadingFilesMessage = new VideoMizer.wndMessage(langNode.Value);
@@ -740,8 +739,7 @@ namespace VideoMizer {
             if ((lastChar != "\\")) {
                 dirPath = (dirPath + "\\");
             }
-            bool bSubfolder = false;
-            bSubfolder = this.checkSubFolder.IsChecked.Value;
+            bool bSubfolder = this.checkSubFolder.IsChecked.Value;
             System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(dirPath);
             if ((dir.Exists == false)) {
                 return;
@@ -770,11 +768,11 @@ namespace VideoMizer {
             }
             this.listViewVideoFiles.Visibility = Visibility.Visible;
             this.listViewVideoDVD.Visibility = Visibility.Hidden;
-            string message = System.AppDomain.CurrentDomain.BaseDirectory;
-            message = (message + "VideoMizer.xml");
+            string sLanguageFile = System.AppDomain.CurrentDomain.BaseDirectory;
+            sLanguageFile = (sLanguageFile + "VideoMizer.xml");
             System.Xml.XmlDocument xmlLang = new System.Xml.XmlDocument();
             xmlLang.XmlResolver = null;
-            xmlLang.Load(message);
+            xmlLang.Load(sLanguageFile);
             System.Xml.XmlElement root = xmlLang.DocumentElement;
             System.Xml.XmlNode langNode = root.SelectSingleNode("/VideoMizer/Messages/@TXT_LOADING_FILES");
             VideoMizer.wndMessage cWndLoadingFilesMessage = new VideoMizer.wndMessage(langNode.Value);
@@ -800,11 +798,11 @@ namespace VideoMizer {
         private void listViewVideoFiles_Drop(object sender, System.Windows.DragEventArgs de) {
             if (de.Data.GetDataPresent(System.Windows.DataFormats.FileDrop)) {
                 string[] myFile = ((string[])(de.Data.GetData(System.Windows.DataFormats.FileDrop)));
-                string message = System.AppDomain.CurrentDomain.BaseDirectory;
-                message = (message + "VideoMizer.xml");
+                string sLanguageFile = System.AppDomain.CurrentDomain.BaseDirectory;
+                sLanguageFile = (sLanguageFile + "VideoMizer.xml");
                 System.Xml.XmlDocument xmlLang = new System.Xml.XmlDocument();
                 xmlLang.XmlResolver = null;
-                xmlLang.Load(message);
+                xmlLang.Load(sLanguageFile);
                 System.Xml.XmlElement root = xmlLang.DocumentElement;
                 System.Xml.XmlNode langNode = root.SelectSingleNode("/VideoMizer/Messages/@TXT_LOADING_FILES");
                 VideoMizer.wndMessage cWndLoadingFilesMessage = new VideoMizer.wndMessage(langNode.Value);

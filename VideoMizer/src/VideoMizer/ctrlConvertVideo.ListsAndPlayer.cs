@@ -50,7 +50,7 @@ namespace VideoMizer
             // shows the collection unsorted and unfiltered, so view order matches collection
             // order.
             ObservableCollection<VideoFileListData.VideoFileListItem> vItems = listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>;
-            VideoFileListData.VideoFileListItem row = (VideoFileListData.VideoFileListItem)vItems[iSelectedIndex];
+            VideoFileListData.VideoFileListItem row = vItems[iSelectedIndex];
             if (row.IsSingleSelect == true)
             {
                 this.checkEnhanceSingle.IsChecked = true;
@@ -81,7 +81,6 @@ namespace VideoMizer
             if (listViewVideoFiles.SelectedIndex < 0 ||
                 listViewVideoFiles.SelectedIndex >= iItems)
                 return;
-            int iNrOfSelections = listViewVideoFiles.SelectedItems.Count;
             bDeleteEntries = true;
             // The selected rows are copied out first because every Remove changes SelectedItems,
             // so removing while walking SelectedItems would skip entries or run past its end.
@@ -252,7 +251,6 @@ namespace VideoMizer
             if (listViewVideoFiles.SelectedIndex < 0 ||
                 listViewVideoFiles.SelectedIndex >= iItems)
                 return;
-            int iNrOfSelections = listViewVideoFiles.SelectedItems.Count;
             bDeleteEntries = true;
             ArrayList vSelectedList = new ArrayList();
             int iIndex;
@@ -373,8 +371,7 @@ namespace VideoMizer
             }
             // Copy-protected discs are refused before any analysis, after the file's existence has
             // been checked.
-            bool flag2 = cMedia.IsCSS(fileName);
-            if (flag2)
+            if (cMedia.IsCSS(fileName))
             {
                 XmlNode n1 = rootElem.SelectSingleNode("/VideoMizer/Messages/@TXT_CSS");
                 wndMessage wLoad = new wndMessage(n1.Value);
@@ -431,7 +428,7 @@ namespace VideoMizer
                         // The start time is added in seconds. For example, 25,000,000 adds 2.5.
                         dStart += row.lStartTime / (double)TimeSpan.TicksPerSecond;
                         HDX4VideoExplorer.IHDX4Thumbnail pThumb;
-                        bool bOK = oThumb.GetThumbnailDVD(row.FileLink, row.iTitle, dStart, out pThumb);
+                        oThumb.GetThumbnailDVD(row.FileLink, row.iTitle, dStart, out pThumb);
                         int iWeight = -100;
                         pThumb.GetImageWeight(out iWeight);
                         pThumb.Save(sFileE, HDX4VideoExplorer.EHDX4DSBCImageFileFormat.HDX4DSBC_IFT_JPEG, 90);
