@@ -34,7 +34,7 @@ namespace VideoMizer
             // only skips calls made before InitControl runs.
             bAppInitialized = true;
 
-            #region '' Get CPU Core Info
+            #region Get CPU Core Info
 
             iCoreCount = System.Environment.ProcessorCount;
             txtCoreCount.Text = iCoreCount.ToString();
@@ -54,13 +54,13 @@ namespace VideoMizer
 
             #endregion
 
-            #region '' Preview Preset Profiles
+            #region Preview Preset Profiles
 
             sPreviewProfilePath = AppDomain.CurrentDomain.BaseDirectory;
          
             #endregion
 
-            #region '' Read Registry Settings
+            #region Read Registry Settings
 
             string sRegKey = mainWindow.g_sAppRegKey + "\\Settings";
             // CreateSubKey opens the key or creates it empty, so on a first run every group below

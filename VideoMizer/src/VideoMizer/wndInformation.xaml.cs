@@ -20,11 +20,9 @@ namespace VideoMizer {
 			if(pitem != null) {
 				// Set the thumbnail
 				try {
-					BitmapImage b = new BitmapImage(new Uri(pitem.CoverLink));
-					imgCover.Source = b;
+					imgCover.Source = new BitmapImage(new Uri(pitem.CoverLink));
 				} catch {
-					BitmapImage b = new BitmapImage(new Uri("pack://application:,,,/Images/Main/no_preview.png"));
-					imgCover.Source = b;
+					imgCover.Source = new BitmapImage(new Uri("pack://application:,,,/Images/Main/no_preview.png"));
 				}
 
 				// Set the information text
@@ -43,11 +41,9 @@ namespace VideoMizer {
 			if(dvditem != null) {
 				// Set the thumbnail
 				try {
-					BitmapImage b = new BitmapImage(new Uri(dvditem.CoverLink));
-					imgCover.Source = b;
+					imgCover.Source = new BitmapImage(new Uri(dvditem.CoverLink));
 				} catch {
-					BitmapImage b = new BitmapImage(new Uri("pack://application:,,,/Images/Main/no_preview.png"));
-					imgCover.Source = b;
+					imgCover.Source = new BitmapImage(new Uri("pack://application:,,,/Images/Main/no_preview.png"));
 				}
 
 				// Set the information text
@@ -77,7 +73,7 @@ namespace VideoMizer {
 		}
 
 		private void btnOpenFolder_Click(object sender, RoutedEventArgs e) {
-			System.Diagnostics.Process proc = System.Diagnostics.Process.Start("explorer", "\"" + txtSourcePath.Text.Remove(txtSourcePath.Text.LastIndexOf("\\")) + "\"");
+			System.Diagnostics.Process.Start("explorer", "\"" + txtSourcePath.Text.Remove(txtSourcePath.Text.LastIndexOf("\\")) + "\"");
 		}
 	}
 }

@@ -48,7 +48,6 @@ namespace VideoMizer {
 
 			btnOK.Visibility = Visibility.Collapsed;
 			btnDownload.Visibility = Visibility.Visible;
-			btnDownload.Visibility = Visibility.Visible;
 
 			stackUpdateDays.Visibility = Visibility.Hidden;
 		}

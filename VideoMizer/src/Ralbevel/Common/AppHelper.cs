@@ -149,8 +149,7 @@ namespace Ralbevel.Common
         /// </summary>
         public string[] GetRegistyMultiString(string section, string key, string defaultValue = null)
         {
-            string[] result = GetRegistyValue(section, key, Microsoft.Win32.RegistryValueKind.MultiString, defaultValue) as string[];
-            return result;
+            return GetRegistyValue(section, key, Microsoft.Win32.RegistryValueKind.MultiString, defaultValue) as string[];
         }
 
         public bool ExistsInRegistyMultiString(string section, string key, string value)
@@ -199,8 +198,7 @@ namespace Ralbevel.Common
 
         public string GetRegistyString(string section, string key, string defaultValue = null)
         {
-            string result = GetRegistyValue(section, key, Microsoft.Win32.RegistryValueKind.String, defaultValue) as string;
-            return result;
+            return GetRegistyValue(section, key, Microsoft.Win32.RegistryValueKind.String, defaultValue) as string;
         }
 
         /// <summary>
@@ -209,7 +207,6 @@ namespace Ralbevel.Common
         /// </summary>
         public void SetRegistyString(string section, string key, string value)
         {
-            Microsoft.Win32.RegistryKey currentUserRegistryKey = this.currentUserRegistryKey;
             if (currentUserRegistryKey.GetValue(key) == null || currentUserRegistryKey.GetValueKind(key) == Microsoft.Win32.RegistryValueKind.String)
             {
                 currentUserRegistryKey.SetValue(key, value, Microsoft.Win32.RegistryValueKind.String);
@@ -222,7 +219,6 @@ namespace Ralbevel.Common
         /// </summary>
         public int GetRegistyInt(string section, string key, int defaultValue = 0)
         {
-            Microsoft.Win32.RegistryKey currentUserRegistryKey = this.currentUserRegistryKey;
             if (currentUserRegistryKey.GetValue(key) != null && currentUserRegistryKey.GetValueKind(key) == Microsoft.Win32.RegistryValueKind.DWord)
             {
                 return (int)currentUserRegistryKey.GetValue(key, defaultValue);
@@ -235,7 +231,6 @@ namespace Ralbevel.Common
         /// </summary>
         public void SetRegistyInt(string section, string key, int value)
         {
-            Microsoft.Win32.RegistryKey currentUserRegistryKey = this.currentUserRegistryKey;
             if (currentUserRegistryKey.GetValue(key) == null || currentUserRegistryKey.GetValueKind(key) == Microsoft.Win32.RegistryValueKind.DWord)
             {
                 currentUserRegistryKey.SetValue(key, value, Microsoft.Win32.RegistryValueKind.DWord);
