@@ -127,9 +127,9 @@ namespace VideoMizer
                 XmlNode node = root.SelectSingleNode("/VideoMizer/Messages/@TXT_CREATE_SCREENSHOTS");
                 // Shown without buttons and non-modally, so the captures run while the message is
                 // up. It is closed once they return.
-                wndMessage msgbox2 = new wndMessage(node.Value);
-                msgbox2.HideButtons();
-                msgbox2.Show();
+                wndMessage msgbox = new wndMessage(node.Value);
+                msgbox.HideButtons();
+                msgbox.Show();
 
                 // IsChecked is bool?, and bool.Equals(value, true) treats null as unchecked.
                 if (bool.Equals(mainWindow.ucSettings.radioScrSingle.IsChecked, true))
@@ -187,7 +187,7 @@ namespace VideoMizer
 
                     CreateScreenshots(sFilenNoExtNo);
                 }
-                msgbox2.Close();
+                msgbox.Close();
             }
         }
 
